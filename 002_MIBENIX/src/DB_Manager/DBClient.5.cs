@@ -1,0 +1,697 @@
+namespace MIBENIX.DB_Manager
+{
+
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+    using System.Data.SqlClient;
+    using System.Data.SqlTypes;
+    using System.Linq;
+    using System.Text;
+
+    using LORVOTIA.Extensions;
+
+    using MIBENIX.Data_Structures;
+
+    public partial class DBClient
+    {
+        public static List<Batch> GetBatches(Degree degree, bool current_only = false, bool exclude_sealed = false, bool load_all = false)
+        {
+            List<Batch> Batches = new List<Batch>();
+
+            // Degree.Any is turned into null so that the rest of the method treats "any degree"
+            // and "no degree" the same: no WHERE clause on degree and the degree read back from
+            // each row.
+            if (degree == Degree.Any) degree = null;
+
+            List<string> condns = new List<string>();
+
+            if (degree != null)
+            {
+                condns.Add("degree = @degree_name");
+            }
+
+            if (current_only)
+            {
+                condns.Add("is_current = 1");
+            }
+
+            if (exclude_sealed)
+            {
+                // A NULL is_sealed is counted as not sealed, matching how the reader maps a
+                // missing value to false below.
+                condns.Add("(is_sealed IS NULL OR is_sealed = 0)");
+            }
+
+
+            StringBuilder sb = new StringBuilder();
+
+            sb.AppendLine("SELECT * ");
+            sb.AppendLine("FROM batches ");
+            if (condns.Count > 0)
+            {
+                sb.AppendLine("WHERE ");
+            }
+            // Conditions are joined with AND; the first one has no prefix. For example,
+            // current_only and exclude_sealed give "WHERE is_current = 1 AND (is_sealed IS NULL OR
+            // is_sealed = 0)".
+            for (int i = 0; i < condns.Count; i++)
+            {
+                string c = "";
+                if (i > 0)
+                {
+                    c += "AND ";
+                }
+                c += condns[i] + " ";
+                sb.AppendLine(c);
+            }
+            sb.AppendLine("ORDER BY session_start ASC, classes_started_on ASC");
+            string Command = sb.ToString();
+
+            // The parameter is always supplied even when no degree condition is added; with no
+            // degree it is sent as SQL NULL and simply goes unused by the query.
+            SqlParameter[] parameters = new SqlParameter[] 
+            { 
+                new SqlParameter("@degree_name", (degree != null) ? (SqlString)degree.DegreeName : SqlString.Null)
+            };
+
+            // Any failure, including a failed query, returns whatever batches were read so far,
+            // possibly an empty list, rather than throwing.
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, parameters);
+                if (DBReader != null)
+                {
+                    while (DBReader.Read())
+                    {
+                        // Each row is parsed in its own try so that one malformed row is skipped
+                        // and the rest of the list is still returned; the list holds only rows
+                        // that parsed fully.
+                        try
+                        {
+                            Batch b = new Batch();
+                            
+                            // int.Parse throws on a NULL or non-numeric batch_id, session_start,
+                            // number_of_terms or terms_per_year, which drops the row; other
+                            // columns fall back to defaults instead.
+                            b.BatchID = int.Parse(DBReader["batch_id"].ToString());
+                            b.BatchName = DBReader["batch_name"].ToString();
+                            // When filtering by degree the caller's Degree object is shared by
+                            // every batch instead of building one per row.
+                            if (degree != null) { b.Degree = degree; }
+                            else { string d = DBReader["degree"].ToString(); b.Degree = new Degree(d); }
+                            b.CustomSessionName = DBReader["custom_session_name"].ToString().Trim();
+                            b.SessionStart = int.Parse(DBReader["session_start"].ToString());
+                            b.NumberOfTerms = int.Parse(DBReader["number_of_terms"].ToString());
+                            b.TermsPerYear = int.Parse(DBReader["terms_per_year"].ToString());
+                            b.IsCurrent = DBReader["is_current"].GetString().ToBool(false);
+                            b.CurrentTerm = DBReader["current_term"].GetString().ToInt(-1);
+                            b.MinimumCreditsRequired = DBReader["minimum_credits_required"].GetString().ToInt(0);
+                            b.DoAllowOverrideAutogeneratedStudentIDs = DBReader["allow_override_student_ids"].GetString().ToBool(false);
+                            b.OverriddenCourseVersion = DBReader["course_version"].GetString().ToInt(-1);
+                            DateTime Temp1 = DateTime.MinValue;
+                            DateTime Temp2 = DateTime.MinValue;
+                            DateTime Temp3 = DateTime.MinValue;
+                            if (DateTime.TryParse(DBReader["classes_started_on"].ToString(), out Temp1)) b.ClassesStartedOn = Temp1;
+                            else b.ClassesStartedOn = null;
+                            if (DateTime.TryParse(DBReader["classes_ended_on"].ToString(), out Temp2)) b.ClassesEndedOn = Temp2;
+                            else b.ClassesEndedOn = null;
+                            if (DateTime.TryParse(DBReader["final_result_published_on"].ToString(), out Temp3)) b.FinalResultPublishedOn = Temp3;
+                            else b.FinalResultPublishedOn = null;
+                            b.IsSealed = DBReader["is_sealed"].GetString().ToBool(false);
+                            
+                            b.IDFormat = DBReader["student_id_format"].ToString();
+                            b.ExtraIdentifier = DBReader["extra_identifier"].GetString();
+                            b.OverriddenSessionIdentifierForID = DBReader["session_identifier_for_id"].GetString();
+                            b.IsImprovementOptionEnabled = DBReader["enable_improvement_option"].GetString().ToBool(false);
+                             
+                            if (load_all)
+                            {
+                                // A missing or non-positive coordinator id gives no coordinator;
+                                // here the parse fallback is -1, while the single-batch loaders
+                                // use 0, and both land in the null branch.
+                                int coo_id = DBReader["coordinator"].ToString().ToInt(-1);
+                                if (coo_id > 0)
+                                {
+                                    b.Coordinator = new Teacher(coo_id);
+                                }
+                                else
+                                {
+                                    b.Coordinator = null;
+                                }
+
+                                // Schemas and policies are only built from non-empty text; an
+                                // empty column leaves the property as it was on the new Batch.
+                                string gs_schma = DBReader["grade_scale_schema"].GetString();
+                                if (!string.IsNullOrEmpty(gs_schma))
+                                {
+                                    b.GradeScaleSchema = new GradeScaleSchema(gs_schma);
+                                }
+                                string rpt_schma = DBReader["repeat_policy"].GetString();
+                                if (!string.IsNullOrEmpty(rpt_schma))
+                                {
+                                    b.RepeatPolicy = new RepeatPolicy(rpt_schma);
+                                }
+                                string impr_schma = DBReader["improvement_policy"].GetString();
+                                if (!string.IsNullOrEmpty(impr_schma))
+                                {
+                                    // The improvement policy uses the same RepeatPolicy type and
+                                    // text format as the repeat policy.
+                                    b.ImprovementPolicy = new RepeatPolicy(impr_schma);
+                                }
+                            }
+
+                            b.IsValid = true;
+                            Batches.Add(b);
+                        }
+                        catch { }
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch { }
+
+            return Batches;
+        }
+
+        /// <summary>
+        /// An empty name means all degrees; a name that does not form a valid Degree returns an
+        /// empty list rather than all batches.
+        /// </summary>
+        public static List<Batch> GetBatches(string degree_name, bool current_only = false, bool exclude_sealed = false, bool load_all = false)
+        {
+            if (string.IsNullOrEmpty(degree_name))
+            {
+                return GetBatches(Degree.Any, current_only, exclude_sealed, load_all);
+            }
+
+            Degree degree = new Degree(degree_name);
+
+            if (degree.IsValid)
+            {
+                return GetBatches(degree, current_only, exclude_sealed, load_all);
+            }
+
+            return new List<Batch>();
+        }
+
+        /// <summary>
+        /// This overload never excludes sealed batches and loads coordinator, grading scale and
+        /// policies by default, unlike the main overload.
+        /// </summary>
+        public static List<Batch> GetBatches(bool current_only = false, bool load_all = true)
+        {
+            return GetBatches(Degree.Any, current_only, false, load_all);
+        }
+
+        public static string GetBatchName(int batch_id)
+        {
+            string Command = "SELECT batch_name FROM batches WHERE batch_id = @batch_id";
+            return GetField(Command, new SqlParameter("@batch_id", batch_id)).GetString();
+        }
+
+        public static int GetLatestBatchID(string degree_name)
+        {
+            string Command = "SELECT TOP 1 batch_id FROM batches WHERE degree = @degree ORDER BY session_start DESC";
+            // Returns -1 when the degree has no batches; ties on session_start pick an unspecified
+            // row.
+            return GetField(Command, new SqlParameter("@degree", degree_name)).GetString().ToInt(-1);
+        }
+
+        /// <summary>
+        /// Fills the given Batch in place from its BatchID. IsValid is false when no row matches or
+        /// any read throws, in which case fields set before the failure keep their new values.
+        /// </summary>
+        public static void LoadBatchInfo(Batch batch, bool load_all = true)
+        {
+            string Command = "SELECT * FROM batches WHERE batch_id = @batch_id";
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, new SqlParameter("@batch_id", batch.BatchID));
+                if (DBReader != null)
+                {
+                    if (DBReader.Read())
+                    {
+                        batch.BatchName = DBReader["batch_name"].ToString();
+                        batch.Degree = new Degree(DBReader["degree"].ToString());
+                        batch.SessionStart = int.Parse(DBReader["session_start"].ToString());
+                        batch.CustomSessionName = DBReader["custom_session_name"].ToString().Trim();
+                        batch.NumberOfTerms = int.Parse(DBReader["number_of_terms"].ToString());
+                        batch.TermsPerYear = int.Parse(DBReader["terms_per_year"].ToString());
+                        batch.IsCurrent = DBReader["is_current"].GetString().ToBool(false);
+                        batch.CurrentTerm = DBReader["current_term"].GetString().ToInt(-1);
+                        batch.MinimumCreditsRequired = DBReader["minimum_credits_required"].GetString().ToInt(0);
+                        batch.DoAllowOverrideAutogeneratedStudentIDs = DBReader["allow_override_student_ids"].GetString().ToBool(false);
+                        batch.OverriddenCourseVersion = DBReader["course_version"].GetString().ToInt(-1);
+                        DateTime Temp1 = DateTime.MinValue;
+                        DateTime Temp2 = DateTime.MinValue;
+                        DateTime Temp3 = DateTime.MinValue;
+                        if (DateTime.TryParse(DBReader["classes_started_on"].ToString(), out Temp1)) batch.ClassesStartedOn = Temp1;
+                        else batch.ClassesStartedOn = null;
+                        if (DateTime.TryParse(DBReader["classes_ended_on"].ToString(), out Temp2)) batch.ClassesEndedOn = Temp2;
+                        else batch.ClassesEndedOn = null;
+                        if (DateTime.TryParse(DBReader["final_result_published_on"].ToString(), out Temp3)) batch.FinalResultPublishedOn = Temp3;
+                        else batch.FinalResultPublishedOn = null;
+                        batch.IsSealed = DBReader["is_sealed"].GetString().ToBool(false);
+                        batch.IDFormat = DBReader["student_id_format"].ToString();
+                        batch.ExtraIdentifier = DBReader["extra_identifier"].GetString();
+                        batch.OverriddenSessionIdentifierForID = DBReader["session_identifier_for_id"].GetString();
+                        batch.IsImprovementOptionEnabled = DBReader["enable_improvement_option"].GetString().ToBool(false);
+
+                        if (load_all)
+                        {                            
+                            // A NULL or non-positive coordinator id clears any coordinator already
+                            // on the batch, while empty schema or policy columns leave existing
+                            // values untouched.
+                            int coo_id = DBReader["coordinator"].ToString().ToInt(0);
+                            if (coo_id > 0)
+                            {
+                                batch.Coordinator = new Teacher(coo_id);
+                            }
+                            else
+                            {
+                                batch.Coordinator = null;
+                            }
+
+                            string gs_schma = DBReader["grade_scale_schema"].GetString();
+                            if (!string.IsNullOrEmpty(gs_schma))
+                            {
+                                batch.GradeScaleSchema = new GradeScaleSchema(gs_schma);
+                            }
+                            string rpt_schma = DBReader["repeat_policy"].GetString();
+                            if (!string.IsNullOrEmpty(rpt_schma))
+                            {
+                                batch.RepeatPolicy = new RepeatPolicy(rpt_schma);
+                            }
+                            string impr_schma = DBReader["improvement_policy"].GetString();
+                            if (!string.IsNullOrEmpty(impr_schma))
+                            {
+                                batch.ImprovementPolicy = new RepeatPolicy(impr_schma);
+                            }
+                        }
+                        batch.IsValid = true;
+                    }
+                    else
+                    {
+                        batch.IsValid = false;
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch 
+            {
+                batch.IsValid = false;
+            }
+        }
+
+        public static Batch LoadBatchInfo(int batch_id, bool load_all = true)
+        {
+            Batch b = new Batch();
+            b.BatchID = batch_id;
+            LoadBatchInfo(b, load_all);
+
+            return b;
+        }
+
+        /// <summary>
+        /// Looks the batch up by degree and session_start; if several rows match, only the first
+        /// returned is used. When no row matches, IsValid is left unchanged, unlike LoadBatchInfo
+        /// which sets it false.
+        /// </summary>
+        public static void LoadBatchInfoByDegreeAndSession(Batch batch, bool load_all = true)
+        {
+            string Command = "SELECT * FROM batches WHERE degree = @degree AND session_start = @session;";
+            SqlParameter[] parameters = new SqlParameter[]
+            {
+                new SqlParameter("@degree", batch.Degree.DegreeName),
+                new SqlParameter("@session", batch.SessionStart)
+            };
+
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, parameters);
+                if (DBReader != null)
+                {
+                    if (DBReader.Read())
+                    {
+                        try
+                        {
+                            // BatchID is overwritten from the row, so the passed-in Batch gains
+                            // its id here.
+                            batch.BatchID = int.Parse(DBReader["batch_id"].ToString());
+                            batch.BatchName = DBReader["batch_name"].ToString();
+                            batch.Degree = new Degree(DBReader["degree"].ToString());
+                            batch.SessionStart = int.Parse(DBReader["session_start"].ToString());
+                            batch.CustomSessionName = DBReader["custom_session_name"].ToString().Trim();
+                            batch.NumberOfTerms = int.Parse(DBReader["number_of_terms"].ToString());
+                            batch.TermsPerYear = int.Parse(DBReader["terms_per_year"].ToString());
+                            batch.IsCurrent = DBReader["is_current"].GetString().ToBool(false);
+                            batch.CurrentTerm = DBReader["current_term"].GetString().ToInt(-1);
+                            batch.MinimumCreditsRequired = DBReader["minimum_credits_required"].GetString().ToInt(0);
+                            batch.DoAllowOverrideAutogeneratedStudentIDs = DBReader["allow_override_student_ids"].GetString().ToBool(false);
+                            batch.OverriddenCourseVersion = DBReader["course_version"].GetString().ToInt(-1);
+                            DateTime Temp1 = DateTime.MinValue;
+                            DateTime Temp2 = DateTime.MinValue;
+                            DateTime Temp3 = DateTime.MinValue;
+                            if (DateTime.TryParse(DBReader["classes_started_on"].ToString(), out Temp1)) batch.ClassesStartedOn = Temp1;
+                            else batch.ClassesStartedOn = null;
+                            if (DateTime.TryParse(DBReader["classes_ended_on"].ToString(), out Temp2)) batch.ClassesEndedOn = Temp2;
+                            else batch.ClassesEndedOn = null;
+                            if (DateTime.TryParse(DBReader["final_result_published_on"].ToString(), out Temp3)) batch.FinalResultPublishedOn = Temp3;
+                            else batch.FinalResultPublishedOn = null;
+                            batch.IsSealed = DBReader["is_sealed"].GetString().ToBool(false);
+                            batch.IDFormat = DBReader["student_id_format"].ToString();
+                            batch.ExtraIdentifier = DBReader["extra_identifier"].GetString();
+                            batch.OverriddenSessionIdentifierForID = DBReader["session_identifier_for_id"].GetString();
+                            batch.IsImprovementOptionEnabled = DBReader["enable_improvement_option"].GetString().ToBool(false);
+
+                            if (load_all)
+                            {
+                                int coo_id = DBReader["coordinator"].ToString().ToInt(0);
+                                if (coo_id > 0)
+                                {
+                                    batch.Coordinator = new Teacher(coo_id);
+                                }
+                                else
+                                {
+                                    batch.Coordinator = null;
+                                }
+
+                                string gs_schma = DBReader["grade_scale_schema"].GetString();
+                                if (!string.IsNullOrEmpty(gs_schma))
+                                {
+                                    batch.GradeScaleSchema = new GradeScaleSchema(gs_schma);
+                                }
+                                string rpt_schma = DBReader["repeat_policy"].GetString();
+                                if (!string.IsNullOrEmpty(rpt_schma))
+                                {
+                                    batch.RepeatPolicy = new RepeatPolicy(rpt_schma);
+                                }
+                                string impr_schma = DBReader["improvement_policy"].GetString();
+                                if (!string.IsNullOrEmpty(impr_schma))
+                                {
+                                    batch.ImprovementPolicy = new RepeatPolicy(impr_schma);
+                                }
+                            }
+                            batch.IsValid = true;
+                        }
+                        catch 
+                        {
+                            batch.IsValid = false;
+                        }
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch
+            {
+                batch.IsValid = false;
+            }
+        }
+
+        /// <summary>
+        /// Builds the Degree from the name without checking IsValid; the lookup simply finds no row
+        /// for an unknown name.
+        /// </summary>
+        public static Batch LoadBatchInfoByDegreeAndSession(string degree_name, int session_start, bool load_all = true)
+        {            
+            Batch b = new Batch();
+            b.Degree = new Degree(degree_name);
+            b.SessionStart = session_start;
+            LoadBatchInfoByDegreeAndSession(b, load_all);
+            
+            return b;
+        }
+
+        /// <summary>
+        /// Term names are stored as one '|'-separated string. Example: "Fall | Spring | Summer"
+        /// with NumberOfTerms = 2 gives ["Fall", "Spring"]. Extra names are cut off, but fewer
+        /// names than terms are kept as they are.
+        /// </summary>
+        public static void LoadCustomTermNames(Batch batch)
+        {
+            string Command = "SELECT * FROM batches_custom_term_names WHERE batch_id = @batch_id";
+
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, new SqlParameter("@batch_id", batch.BatchID));
+                if (DBReader != null && DBReader.Read())
+                {
+                    try
+                    {
+                        batch.UseCustomTermNames = DBReader["use_custom_term_names"].ToString().ToBool(false);
+                        string term_names = DBReader["term_names"].GetString().Trim();
+                        // An empty term_names column leaves CustomTermNames unchanged while
+                        // UseCustomTermNames is still updated.
+                        if (!string.IsNullOrEmpty(term_names))
+                        {
+                            List<string> tn = term_names.Split('|').ToList();
+                            tn = tn.Select(s => s.Trim()).ToList();
+                            if (tn.Count > batch.NumberOfTerms)
+                            {
+                                tn.RemoveRange(batch.NumberOfTerms, tn.Count - batch.NumberOfTerms);
+                            }
+                            batch.CustomTermNames = tn;
+                        }
+                    }
+                    catch { }
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// The in-memory batch is updated only when the procedure reports affected rows, so on
+        /// failure it still matches the stored state. Names containing '|' would split into extra
+        /// names when read back.
+        /// </summary>
+        public static bool SetCustomTermNames(Batch batch, bool use, List<string> term_names)
+        {
+            bool ret = false;
+            string Command = "EXEC dbo.SetCustomTermNames @batch_id, @use, @term_names";
+            SqlParameter[] parameters = new SqlParameter[]
+            {
+                new SqlParameter("@batch_id", batch.BatchID),
+                new SqlParameter("@use", use) { SqlDbType = SqlDbType.Bit },
+                new SqlParameter("@term_names", string.Join("|", term_names))
+            };
+            if (ExecuteNonQuery(Command, parameters) > 0)
+            {
+                batch.UseCustomTermNames = use;
+                batch.CustomTermNames = term_names;
+
+                ret = true;
+            }
+
+            return ret;
+        }
+
+        public static bool SetUseCustomTermNames(Batch batch, bool use)
+        {
+            bool ret = false;
+            string Command = "EXEC dbo.SetUseCustomTermNames @batch_id, @use";
+            SqlParameter[] parameters = new SqlParameter[]
+            {
+                new SqlParameter("@batch_id", batch.BatchID),                
+                new SqlParameter("@use", use) { SqlDbType = SqlDbType.Bit }
+            };
+            if (ExecuteNonQuery(Command, parameters) > 0)
+            {
+                batch.UseCustomTermNames = use;
+
+                ret = true;
+            }
+
+            return ret;
+        }
+        
+        /// <summary>
+        /// Reloads only the grading scale; an empty column or missing row keeps the batch's current
+        /// schema.
+        /// </summary>
+        public static void LoadBatchGradingScheme(Batch batch)
+        {
+            string Command = "SELECT grade_scale_schema FROM batches WHERE batch_id = @batch_id";
+
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, new SqlParameter("@batch_id", batch.BatchID));
+                if (DBReader != null && DBReader.Read())
+                {
+                    string gs_schma = DBReader["grade_scale_schema"].GetString();
+                    if (!string.IsNullOrEmpty(gs_schma))
+                    {
+                        batch.GradeScaleSchema = new GradeScaleSchema(gs_schma);
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch { }
+        }
+
+        public static void LoadBatchRepeatPolicy(Batch batch)
+        {
+            string Command = "SELECT repeat_policy FROM batches WHERE batch_id = @batch_id";
+
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, new SqlParameter("@batch_id", batch.BatchID));
+                if (DBReader != null && DBReader.Read())
+                {
+                    string repeat_policy = DBReader["repeat_policy"].GetString();
+                    if (!string.IsNullOrEmpty(repeat_policy))
+                    {
+                        batch.RepeatPolicy = new RepeatPolicy(repeat_policy);
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch { }
+        }
+
+        public static void LoadBatchGradingSchemeAndRepeatPolicy(Batch batch)
+        {
+            string Command = "SELECT grade_scale_schema, repeat_policy FROM batches WHERE batch_id = @batch_id";
+
+            try
+            {
+                DBDataReader DBReader = ExecuteReader(Command, new SqlParameter("@batch_id", batch.BatchID));
+                if (DBReader != null && DBReader.Read())
+                {
+                    string gs_schma = DBReader["grade_scale_schema"].GetString();
+                    if (!string.IsNullOrEmpty(gs_schma))
+                    {
+                        batch.GradeScaleSchema = new GradeScaleSchema(gs_schma);
+                    }
+                    string repeat_policy = DBReader["repeat_policy"].GetString();
+                    if (!string.IsNullOrEmpty(repeat_policy))
+                    {
+                        batch.RepeatPolicy = new RepeatPolicy(repeat_policy);
+                    }
+                    DBReader.Close();
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Returns the new batch id, or -1 when nothing was inserted. A current_term or coordinator
+        /// of zero or less is stored as NULL.
+        /// </summary>
+        public static int SaveBatchInfo(string batch_name, string degree_name, int session_start, string custom_session_name, int number_of_terms, int terms_per_year, bool is_current_batch, int current_term, DateTime? classes_started_on, DateTime? classes_ended_on, DateTime? final_result_published_on, int coordinator, int minimum_credits_required, string student_id_format)
+        {
+            int Result = -1;
+
+            // The new id is read back through @@IDENTITY in the same command, so it comes from the
+            // last identity value made on this connection's scope chain; an insert into another
+            // identity table inside the procedure or a trigger would return that value instead of
+            // the batch id.
+            string Command = "EXEC dbo.SaveBatchInfo @bn, @degree, @ss, @csn, @no_of_terms, @spy, @ic, @cur_sem, @cso, @ceo, @frpo, @co, @mcr, @idf;SET @bid = @@IDENTITY";
+
+            SqlParameter bid = new SqlParameter("@bid", SqlDbType.Int) { Direction = ParameterDirection.Output, Value = -1 };                            
+            SqlParameter[] parameters = new SqlParameter[] 
+            { 
+                new SqlParameter("@bn", batch_name),
+                new SqlParameter("@degree", degree_name),
+                new SqlParameter("@ss", session_start),
+                new SqlParameter("@csn", custom_session_name),
+                new SqlParameter("@no_of_terms", number_of_terms),
+                new SqlParameter("@spy", terms_per_year),                 
+                new SqlParameter("@ic", is_current_batch),
+                new SqlParameter("@cur_sem", current_term > 0 ? current_term : SqlInt32.Null),
+                new SqlParameter("@cso", classes_started_on.HasValue ? classes_started_on.Value : SqlDateTime.Null),
+                new SqlParameter("@ceo", classes_ended_on.HasValue ? classes_ended_on.Value : SqlDateTime.Null),
+                new SqlParameter("@frpo", final_result_published_on.HasValue ? final_result_published_on.Value : SqlDateTime.Null),              
+                new SqlParameter("@co", coordinator > 0 ? coordinator : SqlInt32.Null ),
+                new SqlParameter("@mcr", minimum_credits_required),
+                new SqlParameter("@idf", student_id_format),
+                bid
+            };                                                                               
+
+            if (ExecuteNonQuery(Command, parameters) > 0)
+            {
+                // The output value is read only when the procedure reports affected rows;
+                // otherwise, or if the value is not an integer, the caller gets -1.
+                Result = bid.Value.GetString().ToInt(-1);
+            }
+
+            return Result;
+        }
+
+        public static bool UpdateBatchInfo(int batch_id, string batch_name, string degree_name, int session_start, string custom_session_name, int number_of_terms, int terms_per_year, bool is_current_batch, int current_term, DateTime? classes_started_on, DateTime? classes_ended_on, DateTime? final_result_published_on, int coordinator, int minimum_credits_required)
+        {
+            // Same value rules as SaveBatchInfo, but student_id_format is not changed here; it is
+            // set only on creation.
+            string Command = "EXEC dbo.UpdateBatchInfo @bid, @bn, @degree, @ss, @csn, @no_of_terms, @spy, @ic, @cur_sem, @cso, @ceo, @frpo, @co, @mcr;";
+            SqlParameter[] parameters = new SqlParameter[] 
+            { 
+                new SqlParameter("@bid", batch_id),
+                new SqlParameter("@bn", batch_name),
+                new SqlParameter("@degree", degree_name),
+                new SqlParameter("@ss", session_start),                
+                new SqlParameter("@csn", custom_session_name),
+                new SqlParameter("@no_of_terms", number_of_terms),
+                new SqlParameter("@spy", terms_per_year),
+                new SqlParameter("@ic", is_current_batch),
+                new SqlParameter("@cur_sem", current_term > 0 ? current_term : SqlInt32.Null),
+                new SqlParameter("@cso", classes_started_on.HasValue ? classes_started_on.Value : SqlDateTime.Null),
+                new SqlParameter("@ceo", classes_ended_on.HasValue ? classes_ended_on.Value : SqlDateTime.Null),
+                new SqlParameter("@frpo", final_result_published_on.HasValue ? final_result_published_on.Value : SqlDateTime.Null),
+                new SqlParameter("@co", coordinator > 0 ? coordinator : SqlInt32.Null ),                
+                new SqlParameter("@mcr", minimum_credits_required),
+            };
+                                                                
+            return ExecuteNonQuery(Command, parameters) > 0;
+        }
+
+        public static bool SetAllowOverrideAutogeneratedStudentIDs(Batch batch, bool do_allow)
+        {
+            return DBClient.SetAllowOverrideAutogeneratedStudentIDs(batch.BatchID, do_allow);
+        }
+
+        public static bool SetAllowOverrideAutogeneratedStudentIDs(int batch_id, bool do_allow)
+        {
+            // The update and its commit run as one batch; on any error the transaction rolls back,
+            // so the row count seen by the caller is positive only when a row with this batch_id
+            // existed and was changed.
+            string Command = "BEGIN TRANSACTION\r\nUPDATE batches\r\nSET allow_override_student_ids = @allow\r\nWHERE batch_id = @batch_id\r\nIF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION";
+            SqlParameter[] parameters = new SqlParameter[] 
+            { 
+                new SqlParameter("@batch_id", batch_id),
+                new SqlParameter("@allow", do_allow),
+            };
+            return ExecuteNonQuery(Command, parameters) > 0;
+        }
+
+        public static bool DeleteBatchInfo(Batch batch)
+        {
+            return DBClient.DeleteBatchInfo(batch.BatchID);
+        }
+
+        public static bool DeleteBatchInfo(int batch_id)
+        {
+            string Command = "EXEC dbo.DeleteBatchInfo @bid";
+            return ExecuteNonQuery(Command, new SqlParameter("@bid", batch_id)) > 0;
+        }
+
+        public static int GetDefaultCourseVersionOfBatch(Batch batch)
+        {
+            // ISNULL only covers a NULL version on a matching row; when no course_versions range
+            // contains the session, the fallback of 1 comes from ToInt below. Ranges are inclusive
+            // at both ends, and overlapping ranges give an unspecified match.
+            string Command = "SELECT ISNULL(version, 1) as course_version FROM course_versions WHERE degree = @degree AND @session_start >= session_from AND @session_start <= session_to";
+            SqlParameter[] parameters = new SqlParameter[]
+            {
+                new SqlParameter("@degree", batch.Degree.DegreeName),
+                new SqlParameter("@session_start", batch.SessionStart)
+            };
+
+            return GetField(Command, parameters).GetString().ToInt(1);
+        }
+
+        public static int GetCourseVersionOfBatch(Batch batch)
+        {
+            return GetCourseVersionOfBatch(batch.BatchID);
+        }
+    }
+}
