@@ -23,7 +23,6 @@ using LORVOTIA.WPF.Extensions;
 using LORVOTIA.Extensions;
 using System.Drawing.Imaging;
 using LORVOTIA.WPF.Dialogs;
-using ListExtensions = LORVOTIA.Extensions.ListExtensions;
 
 
 namespace MIBENIX.DB_Manager

@@ -104,9 +104,9 @@ namespace LORVOTIA.WPF.Controls
 
         #region Properties : BorderRadius, IsChecked, string CheckedStateText string UncheckedStateText, UIElement CheckedStateIcon, UIElement UncheckedStateIcon
 
-        public bool BorderRadius
+        public CornerRadius BorderRadius
         {
-            get { return (bool)GetValue(BorderRadiusProperty); }
+            get { return (CornerRadius)GetValue(BorderRadiusProperty); }
             set { this.SetValue(BorderRadiusProperty, value); }
         }
 

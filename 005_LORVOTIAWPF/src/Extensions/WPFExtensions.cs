@@ -1,4 +1,7 @@
+using System.IO;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using sd=System.Drawing;
 
 namespace LORVOTIA.WPF.Extensions
@@ -37,6 +40,30 @@ namespace LORVOTIA.WPF.Extensions
 			return pp;
 		}
 
+		#endregion
+
+		#region Image
+		/// <summary>
+		/// Converts a System.Drawing image to a frozen BitmapImage (usable from any thread).
+		/// </summary>
+		/// <param name="image">The image to convert.</param>
+		/// <returns>BitmapImage</returns>
+		public static ImageSource ToImageSource(this sd.Image image)
+		{
+			BitmapImage bitmap = new BitmapImage();
+			using (MemoryStream stream = new MemoryStream())
+			{
+				image.Save(stream, sd.Imaging.ImageFormat.Png);
+				stream.Position = 0;
+				bitmap.BeginInit();
+				// OnLoad reads the whole stream now, so it can be closed.
+				bitmap.CacheOption = BitmapCacheOption.OnLoad;
+				bitmap.StreamSource = stream;
+				bitmap.EndInit();
+			}
+			bitmap.Freeze();
+			return bitmap;
+		}
 		#endregion
 	}
 }
