@@ -17,6 +17,7 @@ using Microsoft.SqlServer.Management.Smo;
 using Microsoft.SqlServer.Management.Common;
 using System.Management;
 using MIBENIX.Data_Structures;
+using UserType = MIBENIX.Application_Classes.UserType;
 
 namespace MIBENIX.DB_Manager
 {
@@ -2006,7 +2007,7 @@ namespace MIBENIX.DB_Manager
                     // Reflect the database to be backed up in the BackupDatabaseName property of the Database conected object
                     databaseName = cn.Database;
                     // Get the Database object for the connected database.
-                    ServerConnection serverConnection = new ServerConnection(cn);
+                    ServerConnection serverConnection = new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(ConnectionString) { InitialCatalog = cn.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
                     Server server=new Server(serverConnection);
                     Database db = server.Databases[databaseName];
                     // Back up the full database.
@@ -2106,7 +2107,7 @@ namespace MIBENIX.DB_Manager
 
                     con.ChangeDatabase("master");
 
-                    ServerConnection SvrConnection = new ServerConnection(con);
+                    ServerConnection SvrConnection = new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(ConnectionString) { InitialCatalog = con.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
 
                     Server sv = new Server(SvrConnection);
                     try
@@ -2198,7 +2199,7 @@ namespace MIBENIX.DB_Manager
 
                     con.ChangeDatabase("master");
 
-                    ServerConnection SvrConnection = new ServerConnection(con);
+                    ServerConnection SvrConnection = new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(cn_string) { InitialCatalog = con.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
 
                     Server sv = new Server(SvrConnection);
 

@@ -35,7 +35,7 @@ namespace MIBENIX.DB_Manager
             // Any error is swallowed. When no row matches, the date stays null and the strings
             // stay empty, so a missing row and a failed read look the same.
             try {
-                DBClient.DBDataReader Reader = ExecuteReader(Query, Parameters);
+                DBDataReader Reader = ExecuteReader(Query, Parameters);
                 if (Reader != null)
                 {
                     if (Reader.Read())
@@ -68,7 +68,7 @@ namespace MIBENIX.DB_Manager
                                                              new SqlParameter("@course_id", course_id)
                                                         };
             try {
-                DBClient.DBDataReader Reader = ExecuteReader(Query, Parameters);
+                DBDataReader Reader = ExecuteReader(Query, Parameters);
                 if (Reader != null)
                 {
                     if (Reader.Read())

@@ -12,7 +12,6 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.IO;
 using LORVOTIA;
-using LORVOTIA.Controls;
 using LORVOTIA.Notification;
 using MIBENIX.Data_Structures;
 using Microsoft.SqlServer.Management.Common;
@@ -22,7 +21,6 @@ using System.Management;
 using LORVOTIA.WPF.Extensions;
 using LORVOTIA.Extensions;
 using System.Drawing.Imaging;
-using LORVOTIA.WPF.Dialogs;
 
 
 namespace MIBENIX.DB_Manager

@@ -10,7 +10,6 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 
 using LORVOTIA;
-using LORVOTIA.CL;
 using LORVOTIA.WPF;
 using LORVOTIA.WPF.Controls;
 using LORVOTIA.Extensions;
@@ -20,11 +19,9 @@ using Microsoft.SqlServer.Management.Smo;
 
 using MIBENIX.Data_Structures;
 using FileUtility    = System.IO.File;
-using LORVOTIA.SQL;
 using System.Drawing.Imaging;
 using System.IO.Packaging;
 using System.Windows.Documents;
-using LORVOTIA.Threading;
 
 
 namespace MIBENIX.DB_Manager

@@ -63,7 +63,7 @@ namespace MIBENIX.DB_Manager
             // Any failure while reading is swallowed, so a database error returns the types read
             // so far, or an empty list, not an exception.
             try {
-                DBClient.DBDataReader Reader = ExecuteReader(Query, new SqlParameter("@batch_id", batch.BatchID));
+                DBDataReader Reader = ExecuteReader(Query, new SqlParameter("@batch_id", batch.BatchID));
                 if (Reader != null)
                 {
                     while (Reader.Read())
@@ -98,7 +98,7 @@ namespace MIBENIX.DB_Manager
 
             try
             {
-                DBClient.DBDataReader Reader = ExecuteReader(Query, new SqlParameter("@gtid", type.TypeID));
+                DBDataReader Reader = ExecuteReader(Query, new SqlParameter("@gtid", type.TypeID));
                 if (Reader != null)
                 {
                     while (Reader.Read())

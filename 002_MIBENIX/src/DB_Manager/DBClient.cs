@@ -8,7 +8,6 @@ using System.Linq;
 using MIBENIX.Application_Classes;
 using MIBENIX.Data_Structures;
 using LORVOTIA.Extensions;
-using LORVOTIA.ITProvider.Common;
 using LORVOTIA.Notification;
 
 namespace MIBENIX.DB_Manager
@@ -178,7 +177,7 @@ namespace MIBENIX.DB_Manager
                     // This overrides the databaseName argument, so the backup always targets the
                     // connection's database.
                     databaseName = connection.Database;
-                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(connection);
+                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(ConnectionString) { InitialCatalog = connection.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
                     var server = new Microsoft.SqlServer.Management.Smo.Server(serverConnection);
                     var database = server.Databases[databaseName];
                     sqlBackup.Database = database.Name;
@@ -240,7 +239,7 @@ namespace MIBENIX.DB_Manager
                     // Switching to master keeps this connection from holding the database being
                     // restored.
                     connection.ChangeDatabase("master");
-                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(connection);
+                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(connectionString) { InitialCatalog = connection.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
                     var server = new Microsoft.SqlServer.Management.Smo.Server(serverConnection);
 
                     //Close existing connections
@@ -359,7 +358,7 @@ namespace MIBENIX.DB_Manager
                     connection.Open();
                     string dbname = connection.Database.ToString();
                     connection.ChangeDatabase("master");
-                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(connection);
+                    var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(connectionString) { InitialCatalog = connection.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
                     var server = new Microsoft.SqlServer.Management.Smo.Server(serverConnection);
 
                     var backupLocationDevice = new Microsoft.SqlServer.Management.Smo.BackupDeviceItem(backupfile,

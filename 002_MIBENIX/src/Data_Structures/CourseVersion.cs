@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using LORVOTIA.Extensions;
-using LORVOTIA.WPF.Input;
-using LORVOTIA.WPF.Validation;
 
 using MIBENIX.Application_Classes;
 using MIBENIX.DB_Manager;

@@ -5,9 +5,7 @@ using System.Windows;
 using System.Net.Mail;
 
 using LORVOTIA.WPF;
-using MIBENIX.XML_Utilities;
 using MIBENIX.DB_Manager;
-using LORVOTIA.Validation;
 using System.Dynamic;
 using System.Windows.Controls;
 

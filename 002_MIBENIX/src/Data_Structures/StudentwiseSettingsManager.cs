@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Data.SqlClient;
-using LORVOTIA.Notification.Manager;
 using LORVOTIA.WPF;
 using LORVOTIA.Extensions;
-using LORVOTIA.Extensions.Basic;
 using MIBENIX.DB_Manager;
 using System.ComponentModel;
 
@@ -95,7 +93,7 @@ namespace MIBENIX.Data_Structures
         public bool HasSettings(string property)
         {
             if (Student == null) return false;
-            return MIBENIX.DB_Manager.BatchwiseSettingsManager.HasSettings(Student.DB_Index, DataKey, property);
+            return MIBENIX.DB_Manager.StudentwiseSettingsManager.HasSettings(Student.DB_Index, DataKey, property);
         }
 
     }
