@@ -98,7 +98,7 @@ namespace MIBENIX.Data_Structures
         /// values back. Missing or unparsable entries fall back to false, or to 1 for the term
         /// numbers.
         /// </summary>
-        public void LoadAllSettings()
+        public override void LoadAllSettings()
         {
             _IsConcentrationManagementEnabled = GetSettings("IsConcentrationManagementEnabled").ToBool(false);
             _ConcentrationManagementEnabledFromTerm = GetSettings("ConcentrationManagementEnabledFromTerm").ToInt(1);
