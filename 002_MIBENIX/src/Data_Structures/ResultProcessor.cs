@@ -345,7 +345,7 @@ namespace MIBENIX.Data_Structures
             }
 
             //deduct it no matter it's first repeat or subsqeuent repeat
-            if (repeat_policy.UseDeductPolicy)
+            if (repeat_count > 0 && repeat_policy.UseDeductPolicy)
             {
                 int result = 0;
                 bool is_comparable = batch.GradeScaleSchema.CompareGrades(gl, repeat_policy.DeductPolicy.MaximumGrade, out result);
@@ -538,7 +538,7 @@ namespace MIBENIX.Data_Structures
             }
 
             //deduct it no matter it's first repeat or subsqeuent repeat
-            if (repeat_policy.UseDeductPolicy)
+            if (repeat_count > 0 && repeat_policy.UseDeductPolicy)
             {
                 int result = 0;
                 bool is_comparable = batch.GradeScaleSchema.CompareGrades(gl, repeat_policy.DeductPolicy.MaximumGrade, out result);
