@@ -28,7 +28,7 @@ namespace MIBENIX.DB_Manager
         /// </summary>
         public static AdminVerificationUIProvider AdminVerificationUIProvider;
 
-        private const string PasswordEncryptionKey = "YOUR_ENCRYPTION_KEY";
+        internal const string PasswordEncryptionKey = "YOUR_ENCRYPTION_KEY";
 
         #region       >>>Connection
 
@@ -1769,7 +1769,7 @@ namespace MIBENIX.DB_Manager
 
             SqlParameter[] parameters = {
                 new SqlParameter("@student_index",index){ SqlDbType= System.Data.SqlDbType.Int},
-                new SqlParameter("@password",password)
+                new SqlParameter("@password",password.Encrypt(PasswordEncryptionKey))
             };
 
             return (GetField(query, parameters).GetString());

@@ -110,7 +110,7 @@ namespace MIBENIX.Data_Structures
                             sa.HasAccount = false;
                         }
 
-                        sa.Password = reader["password"].ToString().Decrypt();
+                        sa.Password = reader["password"].ToString().Decrypt(AuC.PasswordEncryptionKey);
                     }
                 }
                 catch
