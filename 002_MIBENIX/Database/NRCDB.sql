@@ -641,3 +641,830 @@ AS
         INSERT INTO studentwise_settings (student_index, subkey, property, value) VALUES (@student_index, @key, @property, @value);
 GO
 
+/* Settings, university, department, images ----------------------------------------------------------------------- */
+
+/* SettingsManager.SetSettings(settings_group, property, value); bool and number values arrive as their text ('1'/'0') */
+CREATE PROCEDURE dbo.SaveSettings @settings_group nvarchar(100), @property nvarchar(100), @value nvarchar(max)
+AS
+    UPDATE settings SET value = @value WHERE settings_group = @settings_group AND property = @property;
+    IF @@ROWCOUNT = 0
+        INSERT INTO settings (settings_group, property, value) VALUES (@settings_group, @property, @value);
+GO
+
+/* BatchwiseSettingsManager.SaveSettings(batch_id, key, property, value) */
+CREATE PROCEDURE dbo.SaveBatchwiseSettings @batch_id int, @key nvarchar(100), @property nvarchar(100), @value nvarchar(max)
+AS
+    UPDATE batchwise_settings SET value = @value WHERE batch_id = @batch_id AND subkey = @key AND property = @property;
+    IF @@ROWCOUNT = 0
+        INSERT INTO batchwise_settings (batch_id, subkey, property, value) VALUES (@batch_id, @key, @property, @value);
+GO
+
+/* DBClient.SetStudentIDFormat(format, extra_identifier, nord, nosd): the four settings its getters read */
+CREATE PROCEDURE dbo.SetStudentIDFormat @format nvarchar(255), @extra_identifier nvarchar(100), @nord int, @nosd int
+AS
+    EXEC dbo.SaveSettings 'General', 'default_student_id_format', @format;
+    EXEC dbo.SaveSettings 'General', 'default_student_id_extra_identifier', @extra_identifier;
+    EXEC dbo.SaveSettings 'General', 'student_id_format_no_of_roll_digits', @nord;
+    EXEC dbo.SaveSettings 'General', 'student_id_format_no_of_session_digits', @nosd;
+GO
+
+/* DBClient.SaveVarsityInfo: the one university row, overwritten */
+CREATE PROCEDURE dbo.SaveVarsityInfo @v_name nvarchar(255), @v_shortname nvarchar(100), @v_address nvarchar(500), @v_web nvarchar(255),
+                                     @v_email nvarchar(255), @v_telephone nvarchar(100), @v_fax nvarchar(100)
+AS
+    UPDATE varsity_info SET varsity_name = @v_name, varsity_shortname = @v_shortname, varsity_address = @v_address,
+                            varsity_web = @v_web, varsity_email = @v_email, varsity_telephone = @v_telephone, varsity_fax = @v_fax;
+    IF @@ROWCOUNT = 0
+        INSERT INTO varsity_info (varsity_name, varsity_shortname, varsity_address, varsity_web, varsity_email, varsity_telephone,
+                                  varsity_fax)
+        VALUES (@v_name, @v_shortname, @v_address, @v_web, @v_email, @v_telephone, @v_fax);
+GO
+
+/* DBClient.SaveDepartmentInfo and Department.Save: the one department row, overwritten (IDs come as text or as numbers) */
+CREATE PROCEDURE dbo.SaveDepartmentInfo @d_type nvarchar(50), @d_name nvarchar(255), @d_shortname nvarchar(100), @d_ftf nvarchar(255),
+                                        @d_stf nvarchar(255), @d_id nvarchar(50), @f_name nvarchar(255), @f_id nvarchar(50), @dept_head int
+AS
+    UPDATE department_info SET department_type = @d_type, department_name = @d_name, department_shortname = @d_shortname,
+                               department_fulltitleformat = @d_ftf, department_shorttitleformat = @d_stf, department_id = @d_id,
+                               faculty_name = @f_name, faculty_id = @f_id, department_head = @dept_head;
+    IF @@ROWCOUNT = 0
+        INSERT INTO department_info (department_type, department_name, department_shortname, department_fulltitleformat,
+                                     department_shorttitleformat, department_id, faculty_name, faculty_id, department_head)
+        VALUES (@d_type, @d_name, @d_shortname, @d_ftf, @d_stf, @d_id, @f_name, @f_id, @dept_head);
+GO
+
+/* DBClient.AddImage(image_id, image): adds or replaces the image */
+CREATE PROCEDURE dbo.AddImage @image_id nvarchar(100), @image varbinary(max)
+AS
+    UPDATE images SET image = @image WHERE image_id = @image_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO images (image_id, image) VALUES (@image_id, @image);
+GO
+
+/* Degrees, courses, grade scales, repeat policies ---------------------------------------------------------------- */
+
+/* DBClient.SaveDegreeInfo */
+CREATE PROCEDURE dbo.SaveDegreeInfo @dn nvarchar(100), @di nvarchar(100), @dl nvarchar(50), @dt nvarchar(50), @fdt nvarchar(255),
+                                    @adt nvarchar(100), @mcr int, @moi nvarchar(100), @mbpy bit
+AS
+    INSERT INTO degrees (degree_name, degree_identifier, degree_level, degree_type, full_degree_title, abbreviated_degree_title,
+                         minimum_credits_required, medium_of_instruction, allow_multiple_batches_per_year)
+    VALUES (@dn, @di, @dl, @dt, @fdt, @adt, @mcr, @moi, @mbpy);
+GO
+
+/* DBClient.UpdateDegreeInfo: a new name is carried into the batches, courses and course versions of the degree */
+CREATE PROCEDURE dbo.UpdateDegreeInfo @old_dn nvarchar(100), @dn nvarchar(100), @di nvarchar(100), @dl nvarchar(50), @dt nvarchar(50),
+                                      @fdt nvarchar(255), @adt nvarchar(100), @mcr int, @moi nvarchar(100), @mbpy bit
+AS
+    UPDATE degrees SET degree_name = @dn, degree_identifier = @di, degree_level = @dl, degree_type = @dt, full_degree_title = @fdt,
+                       abbreviated_degree_title = @adt, minimum_credits_required = @mcr, medium_of_instruction = @moi,
+                       allow_multiple_batches_per_year = @mbpy
+    WHERE degree_name = @old_dn;
+    IF @@ROWCOUNT > 0
+    BEGIN
+        UPDATE batches SET degree = @dn WHERE degree = @old_dn;
+        UPDATE courses SET degree = @dn WHERE degree = @old_dn;
+        UPDATE course_versions SET degree = @dn WHERE degree = @old_dn;
+    END
+GO
+
+/* DBClient.DeleteDegreeInfo */
+CREATE PROCEDURE dbo.DeleteDegreeInfo @dn nvarchar(100)
+AS
+    DELETE FROM degrees WHERE degree_name = @dn;
+GO
+
+/* DBClient.SaveCourseInfo and ChangeCourses: adds the catalogue course (course_id, version, degree) or overwrites it */
+CREATE PROCEDURE dbo.SaveCourseInfo @cid nvarchar(100), @version int, @c_title nvarchar(255), @c_type nvarchar(50), @c_val nvarchar(50),
+                                    @degree nvarchar(100)
+AS
+    UPDATE courses SET course_title = @c_title, course_type = @c_type, course_value = @c_val
+    WHERE course_id = @cid AND version = @version AND ISNULL(degree, '') = ISNULL(@degree, '');
+    IF @@ROWCOUNT = 0
+        INSERT INTO courses (course_id, version, course_title, course_type, course_value, degree)
+        VALUES (@cid, @version, @c_title, @c_type, @c_val, @degree);
+GO
+
+/* DBClient.DeleteCourseInfo, ChangeCourses and DeleteCourses: unless forced, only a course that no curriculum includes */
+CREATE PROCEDURE dbo.DeleteCourseInfo @course_id nvarchar(100), @version int, @force bit
+AS
+    IF @force = 1 OR dbo.IsCourseInCurriculum(@course_id, @version) = 0
+        DELETE FROM courses WHERE course_id = @course_id AND version = @version;
+GO
+
+/* DBClient.AddGradeScaleSchema */
+CREATE PROCEDURE dbo.AddGradeScaleSchema @schema_name nvarchar(100), @schema_definition xml
+AS
+    INSERT INTO grade_scale_schemas (schema_name, schema_definition) VALUES (@schema_name, @schema_definition);
+GO
+
+/* DBClient.UpdateGradeScaleSchema: a new name is carried into the batches that use the scale */
+CREATE PROCEDURE dbo.UpdateGradeScaleSchema @old_schema_name nvarchar(100), @new_schema_name nvarchar(100), @schema_definition xml
+AS
+    UPDATE grade_scale_schemas SET schema_name = @new_schema_name, schema_definition = @schema_definition
+    WHERE schema_name = @old_schema_name;
+    IF @@ROWCOUNT > 0
+        UPDATE batches SET grade_scale_schema = @new_schema_name WHERE grade_scale_schema = @old_schema_name;
+GO
+
+/* DBClient.AddRepeatPolicy */
+CREATE PROCEDURE dbo.AddRepeatPolicy @policy_name nvarchar(100), @policy_definition xml
+AS
+    INSERT INTO repeat_policies (policy_name, policy_definition) VALUES (@policy_name, @policy_definition);
+GO
+
+/* DBClient.UpdateRepeatPolicy: a new name is carried into the batches that use the policy for repeats or improvements */
+CREATE PROCEDURE dbo.UpdateRepeatPolicy @old_policy_name nvarchar(100), @new_policy_name nvarchar(100), @policy_definition xml
+AS
+    UPDATE repeat_policies SET policy_name = @new_policy_name, policy_definition = @policy_definition
+    WHERE policy_name = @old_policy_name;
+    IF @@ROWCOUNT > 0
+    BEGIN
+        UPDATE batches SET repeat_policy = @new_policy_name WHERE repeat_policy = @old_policy_name;
+        UPDATE batches SET improvement_policy = @new_policy_name WHERE improvement_policy = @old_policy_name;
+    END
+GO
+
+/* Halls ---------------------------------------------------------------------------------------------------------- */
+
+/* DBClient.SaveHallInfo */
+CREATE PROCEDURE dbo.SaveHallInfo @h_id nvarchar(100), @h_name nvarchar(255), @h_sname nvarchar(100), @h_for nvarchar(10)
+AS
+    INSERT INTO halls (hall_id, hall_name, hall_shortname, hall_for) VALUES (@h_id, @h_name, @h_sname, @h_for);
+GO
+
+/* DBClient.UpdateHallInfo: a new hall ID is carried into the students of the hall */
+CREATE PROCEDURE dbo.UpdateHallInfo @old_h_id nvarchar(100), @h_id nvarchar(100), @h_name nvarchar(255), @h_sname nvarchar(100),
+                                    @h_for nvarchar(10)
+AS
+    UPDATE halls SET hall_id = @h_id, hall_name = @h_name, hall_shortname = @h_sname, hall_for = @h_for WHERE hall_id = @old_h_id;
+    IF @@ROWCOUNT > 0
+        UPDATE students SET hall = @h_id WHERE hall = @old_h_id;
+GO
+
+/* DBClient.DeleteHallInfo */
+CREATE PROCEDURE dbo.DeleteHallInfo @h_id nvarchar(100)
+AS
+    DELETE FROM halls WHERE hall_id = @h_id;
+GO
+
+/* Curriculum ----------------------------------------------------------------------------------------------------- */
+
+/* DBClient.AddCourse and UpdateAssignedCourse (+ @@IDENTITY): the course of the batch is (re)written as a new row, which gets a
+   fresh DB_Index; what the call does not pass (elective, exam held, remarks, finalized) and the rows that refer to the old
+   DB_Index (concentrations, enrollments) move to the new row. */
+CREATE PROCEDURE dbo.AddCourseToCurriculum @batch_id int, @course_id nvarchar(100), @bsct nvarchar(255), @course_teachers xml,
+                                           @term int, @credits float, @credit_hours float, @mark_distribution_schema xml
+AS
+    DECLARE @old_id int = (SELECT id FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id);
+    INSERT INTO curriculum (batch_id, course_id, batch_specific_course_title, course_teachers, term, credits, credit_hours,
+                            mark_distribution_schema, is_elective, exam_held, exam_held_on, remarks, is_marks_finalized)
+    SELECT @batch_id, @course_id, @bsct, @course_teachers, @term, @credits, @credit_hours, @mark_distribution_schema,
+           ISNULL(old.is_elective, 0), ISNULL(old.exam_held, 0), old.exam_held_on, old.remarks, ISNULL(old.is_marks_finalized, 0)
+    FROM (VALUES (@old_id)) AS new_row (old_id) LEFT JOIN curriculum AS old ON old.id = new_row.old_id;
+    DECLARE @new_id int = SCOPE_IDENTITY();
+    UPDATE concentration_curriculum SET curriculum_course_id = @new_id WHERE curriculum_course_id = @old_id;
+    UPDATE students_course_enrollments SET curriculum_course_id = @new_id WHERE curriculum_course_id = @old_id;
+    DELETE FROM curriculum WHERE id = @old_id;
+GO
+
+/* DBClient.UpdateCourseTeachers */
+CREATE PROCEDURE dbo.UpdateCourseTeachers @batch_id int, @course_id nvarchar(100), @cts xml
+AS
+    UPDATE curriculum SET course_teachers = @cts WHERE batch_id = @batch_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetHasExamHeld */
+CREATE PROCEDURE dbo.SetExamHeld @batch_id int, @course_id nvarchar(100), @exam_held bit
+AS
+    UPDATE curriculum SET exam_held = @exam_held WHERE batch_id = @batch_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetExamHeldDate */
+CREATE PROCEDURE dbo.SetExamHeldDate @batch_id int, @course_id nvarchar(100), @exam_held_on datetime
+AS
+    UPDATE curriculum SET exam_held_on = @exam_held_on WHERE batch_id = @batch_id AND course_id = @course_id;
+GO
+
+/* DBClient.DeleteCourseFromCurriculum: the course of the batch with its concentration links and enrollments */
+CREATE PROCEDURE dbo.DeleteCourseFromCurriculum @batch_id int, @course_id nvarchar(100)
+AS
+    DELETE FROM concentration_curriculum
+    WHERE curriculum_course_id IN (SELECT id FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id);
+    DELETE FROM students_course_enrollments
+    WHERE curriculum_course_id IN (SELECT id FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id);
+    DELETE FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id;
+GO
+
+/* DBClient.ClearCurriculum: every course of the batch with its concentration links and enrollments */
+CREATE PROCEDURE dbo.ClearCurriculum @batch_id int
+AS
+    DELETE FROM concentration_curriculum WHERE curriculum_course_id IN (SELECT id FROM curriculum WHERE batch_id = @batch_id);
+    DELETE FROM students_course_enrollments WHERE curriculum_course_id IN (SELECT id FROM curriculum WHERE batch_id = @batch_id);
+    DELETE FROM curriculum WHERE batch_id = @batch_id;
+GO
+
+/* DBClient.RereferenceCourseID: the batch's course, its examiners and its students' marks and histories take the new course ID */
+CREATE PROCEDURE dbo.RereferenceCourseID @old_course_id nvarchar(100), @new_course_id nvarchar(100), @batch_id int
+AS
+    UPDATE curriculum SET course_id = @new_course_id WHERE batch_id = @batch_id AND course_id = @old_course_id;
+    UPDATE course_examiners SET course_id = @new_course_id WHERE batch_id = @batch_id AND course_id = @old_course_id;
+    UPDATE marks SET course_id = @new_course_id
+    WHERE course_id = @old_course_id AND student_id IN (SELECT id FROM students WHERE batch_id = @batch_id);
+    UPDATE marks_edit_history SET course_id = @new_course_id
+    WHERE course_id = @old_course_id AND student_id IN (SELECT id FROM students WHERE batch_id = @batch_id);
+    UPDATE backlog_history SET course_id = @new_course_id
+    WHERE course_id = @old_course_id AND student_id IN (SELECT id FROM students WHERE batch_id = @batch_id);
+GO
+
+/* Batches -------------------------------------------------------------------------------------------------------- */
+
+/* DBClient.SaveBatchInfo (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.SaveBatchInfo @bn nvarchar(255), @degree nvarchar(100), @ss int, @csn nvarchar(100), @no_of_terms int, @spy int,
+                                   @ic bit, @cur_sem int, @cso datetime, @ceo datetime, @frpo datetime, @co int, @mcr int,
+                                   @idf nvarchar(255)
+AS
+    INSERT INTO batches (batch_name, degree, session_start, custom_session_name, number_of_terms, terms_per_year, is_current,
+                         current_term, classes_started_on, classes_ended_on, final_result_published_on, coordinator,
+                         minimum_credits_required, student_id_format)
+    VALUES (@bn, @degree, @ss, @csn, @no_of_terms, @spy, @ic, @cur_sem, @cso, @ceo, @frpo, @co, @mcr, @idf);
+GO
+
+/* DBClient.UpdateBatchInfo */
+CREATE PROCEDURE dbo.UpdateBatchInfo @bid int, @bn nvarchar(255), @degree nvarchar(100), @ss int, @csn nvarchar(100), @no_of_terms int,
+                                     @spy int, @ic bit, @cur_sem int, @cso datetime, @ceo datetime, @frpo datetime, @co int, @mcr int
+AS
+    UPDATE batches SET batch_name = @bn, degree = @degree, session_start = @ss, custom_session_name = @csn,
+                       number_of_terms = @no_of_terms, terms_per_year = @spy, is_current = @ic, current_term = @cur_sem,
+                       classes_started_on = @cso, classes_ended_on = @ceo, final_result_published_on = @frpo, coordinator = @co,
+                       minimum_credits_required = @mcr
+    WHERE batch_id = @bid;
+GO
+
+/* DBClient.SealBatch */
+CREATE PROCEDURE dbo.SealBatch @bid int
+AS
+    UPDATE batches SET is_sealed = 1 WHERE batch_id = @bid;
+GO
+
+/* DBClient.UnsealBatch */
+CREATE PROCEDURE dbo.UnsealBatch @bid int
+AS
+    UPDATE batches SET is_sealed = 0 WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetCourseVersionOfBatch */
+CREATE PROCEDURE dbo.SetBatchCourseVersion @bid int, @course_version int
+AS
+    UPDATE batches SET course_version = @course_version WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetBatchGradingScheme */
+CREATE PROCEDURE dbo.SetBatchGradingScheme @bid int, @gss nvarchar(100)
+AS
+    UPDATE batches SET grade_scale_schema = @gss WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetBatchRepeatPolicy */
+CREATE PROCEDURE dbo.SetBatchRepeatPolicy @bid int, @rp nvarchar(100)
+AS
+    UPDATE batches SET repeat_policy = @rp WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetBatchImprovementOption */
+CREATE PROCEDURE dbo.SetBatchImprovementOption @bid int, @is_enabled bit
+AS
+    UPDATE batches SET enable_improvement_option = @is_enabled WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetBatchImprovementPolicy */
+CREATE PROCEDURE dbo.SetBatchImprovementPolicy @bid int, @ip nvarchar(100)
+AS
+    UPDATE batches SET improvement_policy = @ip WHERE batch_id = @bid;
+GO
+
+/* DBClient.UpdateBatchStudentIDFormat */
+CREATE PROCEDURE dbo.UpdateBatchStudentIDFormat @bid int, @if nvarchar(255), @eid nvarchar(100), @sid nvarchar(100)
+AS
+    UPDATE batches SET student_id_format = @if, extra_identifier = @eid, session_identifier_for_id = @sid WHERE batch_id = @bid;
+GO
+
+/* DBClient.SetCustomTermNames */
+CREATE PROCEDURE dbo.SetCustomTermNames @batch_id int, @use bit, @term_names nvarchar(max)
+AS
+    UPDATE batches_custom_term_names SET use_custom_term_names = @use, term_names = @term_names WHERE batch_id = @batch_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO batches_custom_term_names (batch_id, use_custom_term_names, term_names) VALUES (@batch_id, @use, @term_names);
+GO
+
+/* DBClient.SetUseCustomTermNames */
+CREATE PROCEDURE dbo.SetUseCustomTermNames @batch_id int, @use bit
+AS
+    UPDATE batches_custom_term_names SET use_custom_term_names = @use WHERE batch_id = @batch_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO batches_custom_term_names (batch_id, use_custom_term_names) VALUES (@batch_id, @use);
+GO
+
+/* DBClient.SetStudentResultVisibilityUptoTerm */
+CREATE PROCEDURE dbo.SetStudentResultVisibilityUptoTerm @batch_id int, @term int
+AS
+    UPDATE result_visibility_for_students SET results_visible_upto = @term WHERE batch_id = @batch_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO result_visibility_for_students (batch_id, results_visible_upto) VALUES (@batch_id, @term);
+GO
+
+/* DBClient.DeleteBatchInfo: the batch with what belongs to it (its students are checked for by IsBatchReferencedByStudents) */
+CREATE PROCEDURE dbo.DeleteBatchInfo @bid int
+AS
+    EXEC dbo.ClearCurriculum @bid;
+    DELETE FROM exam_committee_member_details WHERE ref IN (SELECT id FROM exam_committee_members WHERE batch_id = @bid);
+    DELETE FROM exam_committee_members WHERE batch_id = @bid;
+    DELETE FROM course_examiners_details WHERE ref IN (SELECT id FROM course_examiners WHERE batch_id = @bid);
+    DELETE FROM course_examiners WHERE batch_id = @bid;
+    DELETE FROM students_concentration_membership
+    WHERE concentration_id IN (SELECT concentration_id FROM batches_concentrations WHERE batch_id = @bid);
+    DELETE FROM batches_concentrations WHERE batch_id = @bid;
+    DELETE FROM students_group_membership WHERE group_id IN (SELECT group_id FROM batches_groups WHERE group_type_id IN
+                                                             (SELECT group_type_id FROM batches_group_types WHERE batch_id = @bid));
+    DELETE FROM batches_groups WHERE group_type_id IN (SELECT group_type_id FROM batches_group_types WHERE batch_id = @bid);
+    DELETE FROM batches_group_types WHERE batch_id = @bid;
+    DELETE FROM batches_custom_term_names WHERE batch_id = @bid;
+    DELETE FROM batch_term_schedules WHERE batch_id = @bid;
+    DELETE FROM result_visibility_for_students WHERE batch_id = @bid;
+    DELETE FROM batchwise_settings WHERE batch_id = @bid;
+    DELETE FROM batches WHERE batch_id = @bid;
+GO
+
+/* Students ------------------------------------------------------------------------------------------------------- */
+
+/* DBClient.SaveStudent (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.SaveStudentInfo @roll int, @batch_id int, @first_name nvarchar(100), @last_name nvarchar(100),
+                                     @student_type nvarchar(50), @hall nvarchar(100), @sex nvarchar(10), @photo varbinary(max),
+                                     @dco datetime, @asid nvarchar(100)
+AS
+    INSERT INTO students (roll, batch_id, first_name, last_name, student_type, hall, sex, photo, degree_completed_on, actual_student_id)
+    VALUES (@roll, @batch_id, @first_name, @last_name, @student_type, @hall, @sex, @photo, @dco, @asid);
+GO
+
+/* DBClient.UpdateStudent */
+CREATE PROCEDURE dbo.UpdateStudentInfo @db_index int, @roll int, @batch_id int, @first_name nvarchar(100), @last_name nvarchar(100),
+                                       @student_type nvarchar(50), @hall nvarchar(100), @sex nvarchar(10), @photo varbinary(max),
+                                       @dco datetime, @asid nvarchar(100)
+AS
+    UPDATE students SET roll = @roll, batch_id = @batch_id, first_name = @first_name, last_name = @last_name,
+                        student_type = @student_type, hall = @hall, sex = @sex, photo = @photo, degree_completed_on = @dco,
+                        actual_student_id = @asid
+    WHERE id = @db_index;
+GO
+
+/* DBClient.SaveStudentsPersonalInfo */
+CREATE PROCEDURE dbo.UpdateOrSaveStudentPersonalInfo @db_index int, @father nvarchar(255), @mother nvarchar(255), @bg nvarchar(20),
+                                                     @religion nvarchar(50), @bday datetime, @cbday datetime, @address nvarchar(500),
+                                                     @city nvarchar(100), @country nvarchar(100), @email nvarchar(255),
+                                                     @mobile nvarchar(50), @ec nvarchar(255)
+AS
+    IF NOT EXISTS (SELECT id FROM students_personal_info WHERE id = @db_index)
+        INSERT INTO students_personal_info (id) VALUES (@db_index);
+    UPDATE students_personal_info SET father_name = @father, mother_name = @mother, bloodgroup = @bg, religion = @religion,
+                                      birthday = @bday, birthday_certificate = @cbday, address = @address, city = @city,
+                                      country = @country, email = @email, mobile = @mobile, emergency_contact = @ec
+    WHERE id = @db_index;
+GO
+
+/* DBClient.SaveStudentExtracurricularInfo */
+CREATE PROCEDURE dbo.UpdateOrSaveStudentExtracurricularInfo @db_index int, @activities nvarchar(max)
+AS
+    UPDATE students_extracurricular_info SET activities = @activities WHERE student_id = @db_index;
+    IF @@ROWCOUNT = 0
+        INSERT INTO students_extracurricular_info (student_id, activities) VALUES (@db_index, @activities);
+GO
+
+/* DBClient.SetStudentsReadmittedBatch(student_index, batch_id): the one batch the student is readmitted into */
+CREATE PROCEDURE dbo.SetStudentsReadmittedBatch1 @s_id int, @b_id int
+AS
+    UPDATE readmitters SET batch_id = @b_id WHERE student_id = @s_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO readmitters (student_id, batch_id) VALUES (@s_id, @b_id);
+GO
+
+/* DBClient.SetStudentsReadmittedBatch(student_index, degree, session): the batch of the degree that started in that session */
+CREATE PROCEDURE dbo.SetStudentsReadmittedBatch2 @s_id int, @degree nvarchar(100), @session int
+AS
+    DECLARE @b_id int = (SELECT batch_id FROM batches WHERE degree = @degree AND session_start = @session);
+    IF @b_id IS NOT NULL
+        EXEC dbo.SetStudentsReadmittedBatch1 @s_id, @b_id;
+GO
+
+/* DBClient.SetStudentsDroppedBatch(student_index, batch_id): the one batch the student has dropped into */
+CREATE PROCEDURE dbo.SetStudentsDroppedBatch1 @s_id int, @b_id int
+AS
+    UPDATE year_droppers SET current_batch_id = @b_id WHERE student_id = @s_id;
+    IF @@ROWCOUNT = 0
+        INSERT INTO year_droppers (student_id, current_batch_id) VALUES (@s_id, @b_id);
+GO
+
+/* DBClient.SetStudentsDroppedBatch(student_index, degree, session): the batch of the degree that started in that session */
+CREATE PROCEDURE dbo.SetStudentsDroppedBatch2 @s_id int, @degree nvarchar(100), @session int
+AS
+    DECLARE @b_id int = (SELECT batch_id FROM batches WHERE degree = @degree AND session_start = @session);
+    IF @b_id IS NOT NULL
+        EXEC dbo.SetStudentsDroppedBatch1 @s_id, @b_id;
+GO
+
+/* DBClient.DeleteStudentYearDroppingRecord: the student's year-dropping records of that batch */
+CREATE PROCEDURE dbo.DeleteStudentYearDroppingRecord @student_id int, @batch_id int
+AS
+    DELETE FROM year_droppers_records WHERE student_id = @student_id AND batch_id = @batch_id;
+GO
+
+/* DBClient.AddNote (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.AddStudentNote @s_id int, @note nvarchar(max), @datetime datetime
+AS
+    INSERT INTO student_notes (student_id, note, [datetime]) VALUES (@s_id, @note, @datetime);
+GO
+
+/* DBClient.UpdateNote */
+CREATE PROCEDURE dbo.UpdateStudentNote @id int, @note nvarchar(max), @last_edited datetime
+AS
+    UPDATE student_notes SET note = @note, last_edited = @last_edited WHERE id = @id;
+GO
+
+/* DBClient.AddPreviousAcademicRecord (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.AddPreviousAcademicRecord @student_id int, @certificate nvarchar(255), @board nvarchar(255), @pass_year nvarchar(20),
+                                               @result nvarchar(100), @remarks nvarchar(max)
+AS
+    INSERT INTO previous_academic_records (student_id, certificate, board, pass_year, result, remarks)
+    VALUES (@student_id, @certificate, @board, @pass_year, @result, @remarks);
+GO
+
+/* DBClient.UpdatePreviousAcademicRecord */
+CREATE PROCEDURE dbo.UpdatePreviousAcademicRecord @id int, @student_id int, @certificate nvarchar(255), @board nvarchar(255),
+                                                  @pass_year nvarchar(20), @result nvarchar(100), @remarks nvarchar(max)
+AS
+    UPDATE previous_academic_records SET student_id = @student_id, certificate = @certificate, board = @board, pass_year = @pass_year,
+                                         result = @result, remarks = @remarks
+    WHERE id = @id;
+GO
+
+/* DBClient.DeleteStudent(student_index) and DeleteStudent(batch_id, roll): the student with every row that belongs to the student */
+CREATE PROCEDURE dbo.DeleteStudent @db_index int
+AS
+    DELETE FROM students_personal_info WHERE id = @db_index;
+    DELETE FROM students_extracurricular_info WHERE student_id = @db_index;
+    DELETE FROM studentwise_settings WHERE student_index = @db_index;
+    DELETE FROM readmitters WHERE student_id = @db_index;
+    DELETE FROM year_droppers WHERE student_id = @db_index;
+    DELETE FROM year_droppers_records WHERE student_id = @db_index;
+    DELETE FROM student_notes WHERE student_id = @db_index;
+    DELETE FROM previous_academic_records WHERE student_id = @db_index;
+    DELETE FROM internship_trainings_participants WHERE student_id = @db_index;
+    DELETE FROM theses_projects_contributors WHERE student_id = @db_index;
+    DELETE FROM students_concentration_membership WHERE student_id = @db_index;
+    DELETE FROM students_group_membership WHERE student_id = @db_index;
+    DELETE FROM students_course_enrollments WHERE student_id = @db_index;
+    DELETE FROM marks WHERE student_id = @db_index;
+    DELETE FROM marks_edit_history WHERE student_id = @db_index;
+    DELETE FROM backlog_history WHERE student_id = @db_index;
+    DELETE FROM students WHERE id = @db_index;
+GO
+
+/* DBClient.DeleteAllStudents(batch_id): every student admitted to the batch, each as DeleteStudent deletes one */
+CREATE PROCEDURE dbo.DeleteAllStudents @batch_id int
+AS
+    DECLARE @id int = (SELECT MIN(id) FROM students WHERE batch_id = @batch_id);
+    WHILE @id IS NOT NULL
+    BEGIN
+        EXEC dbo.DeleteStudent @id;
+        SET @id = (SELECT MIN(id) FROM students WHERE batch_id = @batch_id AND id > @id);
+    END
+GO
+
+/* Theses and projects, internships and trainings ----------------------------------------------------------------- */
+
+/* DBClient.SetThesisProjectContributors: the project's contributors become those of the XML (see theses_projects_contributors) */
+CREATE PROCEDURE dbo.SetThesisProjectContributors @id int, @contributors xml
+AS
+    DELETE FROM theses_projects_contributors WHERE id = @id;
+    INSERT INTO theses_projects_contributors (id, student_id, for_award_of_degree)
+    SELECT @id, contributor.value('@id', 'int'), contributor.value('@faod', 'bit')
+    FROM @contributors.nodes('/contributors/contributor') AS list (contributor);
+GO
+
+/* DBClient.AddThesisProject: the project and its contributors */
+CREATE PROCEDURE dbo.AddThesisProject @type nvarchar(50), @title nvarchar(500), @abstract nvarchar(max), @supervisor int, @term int,
+                                      @remarks nvarchar(max), @keywords nvarchar(max), @contributors xml
+AS
+    INSERT INTO theses_projects (type, title, abstract, supervisor, term, remarks, keywords)
+    VALUES (@type, @title, @abstract, @supervisor, @term, @remarks, @keywords);
+    DECLARE @id int = SCOPE_IDENTITY();
+    EXEC dbo.SetThesisProjectContributors @id, @contributors;
+GO
+
+/* DBClient.UpdateThesisProject: the project and its contributors */
+CREATE PROCEDURE dbo.UpdateThesisProject @id int, @type nvarchar(50), @title nvarchar(500), @abstract nvarchar(max), @supervisor int,
+                                         @term int, @remarks nvarchar(max), @keywords nvarchar(max), @contributors xml
+AS
+    UPDATE theses_projects SET type = @type, title = @title, abstract = @abstract, supervisor = @supervisor, term = @term,
+                               remarks = @remarks, keywords = @keywords
+    WHERE id = @id;
+    IF @@ROWCOUNT > 0
+        EXEC dbo.SetThesisProjectContributors @id, @contributors;
+GO
+
+/* DBClient.UpdateThesisProjectAbstract */
+CREATE PROCEDURE dbo.UpdateThesisProjectAbstract @id int, @abstract nvarchar(max)
+AS
+    UPDATE theses_projects SET abstract = @abstract WHERE id = @id;
+GO
+
+/* DBClient.DeleteThesisProject: the project and its contributors */
+CREATE PROCEDURE dbo.DeleteThesisProject @id int
+AS
+    DELETE FROM theses_projects_contributors WHERE id = @id;
+    DELETE FROM theses_projects WHERE id = @id;
+GO
+
+/* DBClient.AddInternshipTraining (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.AddInternshipOrTraining @type nvarchar(100), @institution nvarchar(255), @start_date datetime, @end_date datetime
+AS
+    INSERT INTO internship_trainings (type, institution, start_date, end_date) VALUES (@type, @institution, @start_date, @end_date);
+GO
+
+/* DBClient.AddInternshipTrainingParticipant */
+CREATE PROCEDURE dbo.AddInternshipOrTrainingParticipant @id int, @student_id int, @remarks nvarchar(max)
+AS
+    INSERT INTO internship_trainings_participants (id, student_id, remarks) VALUES (@id, @student_id, @remarks);
+GO
+
+/* DBClient.AddInternshipTrainingParticipants: one participant row for each student index of @students */
+CREATE PROCEDURE dbo.AddInternshipOrTrainingParticipants @id int, @students dbo.IntArrayType READONLY, @remarks nvarchar(max)
+AS
+    INSERT INTO internship_trainings_participants (id, student_id, remarks) SELECT @id, item, @remarks FROM @students;
+GO
+
+/* Marks (one row per student and course; the setters first make sure the row is there) --------------------------- */
+
+/* DBClient.AddEntryInMarksTableIfNotPresent */
+CREATE PROCEDURE dbo.AddEntryInMarksTableIfNotPresent @student_id int, @course_id nvarchar(100)
+AS
+    IF NOT EXISTS (SELECT id FROM marks WHERE student_id = @student_id AND course_id = @course_id)
+        INSERT INTO marks (student_id, course_id) VALUES (@student_id, @course_id);
+GO
+
+/* DBClient.SetStudentCourseMarks(student_index, course_id, marks, ...); the marks replaced go to the history by the trigger */
+CREATE PROCEDURE dbo.SetStudentCourseMarks @student_id int, @course_id nvarchar(100), @marks xml, @remarks nvarchar(max),
+                                           @updated_by nvarchar(100), @input_source nvarchar(100)
+AS
+    EXEC dbo.AddEntryInMarksTableIfNotPresent @student_id, @course_id;
+    UPDATE marks SET marks = @marks, remarks = @remarks, updated_on = GETDATE(), updated_by = @updated_by, input_source = @input_source
+    WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetStudentCourseMarks(student_index, course_id, has_attended, marks, repeat_count, ...) */
+CREATE PROCEDURE dbo.SetStudentCourseMarks3 @student_id int, @course_id nvarchar(100), @attended bit, @marks xml, @repeat_count int,
+                                            @remarks nvarchar(max), @updated_by nvarchar(100), @input_source nvarchar(100)
+AS
+    EXEC dbo.AddEntryInMarksTableIfNotPresent @student_id, @course_id;
+    UPDATE marks SET attended = @attended, marks = @marks, repeat_count = @repeat_count, remarks = @remarks, updated_on = GETDATE(),
+                     updated_by = @updated_by, input_source = @input_source
+    WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetStudentCourseMarks(batch_id, roll, course_id, has_attended, marks, repeat_count, ...): the student found by batch and roll */
+CREATE PROCEDURE dbo.SetStudentCourseMarks2 @batch_id int, @roll int, @course_id nvarchar(100), @attended bit, @marks xml,
+                                            @repeat_count int, @remarks nvarchar(max), @updated_by nvarchar(100),
+                                            @input_source nvarchar(100)
+AS
+    DECLARE @student_id int = (SELECT id FROM students WHERE batch_id = @batch_id AND roll = @roll);
+    IF @student_id IS NOT NULL
+        EXEC dbo.SetStudentCourseMarks3 @student_id, @course_id, @attended, @marks, @repeat_count, @remarks, @updated_by, @input_source;
+GO
+
+/* DBClient.SetStudentAttendedExam */
+CREATE PROCEDURE dbo.SetStudentAttendedExam @student_id int, @course_id nvarchar(100), @attended bit
+AS
+    EXEC dbo.AddEntryInMarksTableIfNotPresent @student_id, @course_id;
+    UPDATE marks SET attended = @attended WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetStudentCourseExamAttendanceType */
+CREATE PROCEDURE dbo.SetStudentCourseExamAttendanceType @student_id int, @course_id nvarchar(100), @attnd_type nvarchar(20)
+AS
+    EXEC dbo.AddEntryInMarksTableIfNotPresent @student_id, @course_id;
+    UPDATE marks SET attendance_type = @attnd_type WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetStudentCourseRepeatCount */
+CREATE PROCEDURE dbo.SetStudentCourseRepeatCount @student_id int, @course_id nvarchar(100), @rc int
+AS
+    EXEC dbo.AddEntryInMarksTableIfNotPresent @student_id, @course_id;
+    UPDATE marks SET repeat_count = @rc WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.SetStudentCourseRemarks (called with the history trigger disabled) */
+CREATE PROCEDURE dbo.SetStudentCourseRemarks @student_id int, @course_id nvarchar(100), @remarks nvarchar(max)
+AS
+    UPDATE marks SET remarks = @remarks WHERE student_id = @student_id AND course_id = @course_id;
+GO
+
+/* DBClient.DeleteAllBatchMarkEntries: the marks of the batch's students in the batch's courses */
+CREATE PROCEDURE dbo.DeleteAllBatchMarkEntries @batch_id int
+AS
+    DELETE FROM marks
+    WHERE student_id IN (SELECT id FROM students WHERE batch_id = @batch_id)
+      AND course_id IN (SELECT course_id FROM curriculum WHERE batch_id = @batch_id);
+GO
+
+/* Teachers ------------------------------------------------------------------------------------------------------- */
+
+/* DBClient.SaveTeacherInfo (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.SaveTeacherInfo @name nvarchar(255), @alias nvarchar(100), @sex nvarchar(10), @designation nvarchar(255),
+                                     @joining_date datetime, @email nvarchar(255), @mobile nvarchar(50), @address nvarchar(500),
+                                     @photo varbinary(max), @status nvarchar(50)
+AS
+    INSERT INTO teachers (name, alias, sex, designation, joining_date, email, mobile, address, photo, status)
+    VALUES (@name, @alias, @sex, @designation, @joining_date, @email, @mobile, @address, @photo, @status);
+GO
+
+/* DBClient.UpdateTeacherInfo */
+CREATE PROCEDURE dbo.UpdateTeacherInfo @db_index int, @name nvarchar(255), @alias nvarchar(100), @sex nvarchar(10),
+                                       @designation nvarchar(255), @joining_date datetime, @email nvarchar(255), @mobile nvarchar(50),
+                                       @address nvarchar(500), @photo varbinary(max), @status nvarchar(50)
+AS
+    UPDATE teachers SET name = @name, alias = @alias, sex = @sex, designation = @designation, joining_date = @joining_date,
+                        email = @email, mobile = @mobile, address = @address, photo = @photo, status = @status
+    WHERE id = @db_index;
+GO
+
+/* DBClient.DeleteTeacherInfo: the teacher; batches, projects and the department that name the teacher are left with none */
+CREATE PROCEDURE dbo.DeleteTeacher @db_index int
+AS
+    UPDATE batches SET coordinator = NULL WHERE coordinator = @db_index;
+    UPDATE theses_projects SET supervisor = NULL WHERE supervisor = @db_index;
+    UPDATE department_info SET department_head = NULL WHERE department_head = @db_index;
+    DELETE FROM teachers WHERE id = @db_index;
+GO
+
+/* DBClient.SaveExternalTeacherInfo (+ @@IDENTITY) */
+CREATE PROCEDURE dbo.SaveExternalTeacherInfo @name nvarchar(255), @alias nvarchar(100), @sex nvarchar(10), @designation nvarchar(255),
+                                             @dept nvarchar(255), @inst nvarchar(255), @wpsn nvarchar(100), @joining_date datetime,
+                                             @email nvarchar(255), @mobile nvarchar(50), @address nvarchar(500),
+                                             @photo varbinary(max), @status nvarchar(50)
+AS
+    INSERT INTO teachers_external (name, alias, sex, designation, department, institution, workplace_shortname, joining_date, email,
+                                   mobile, address, photo, status)
+    VALUES (@name, @alias, @sex, @designation, @dept, @inst, @wpsn, @joining_date, @email, @mobile, @address, @photo, @status);
+GO
+
+/* DBClient.UpdateExternalTeacherInfo */
+CREATE PROCEDURE dbo.UpdateExternalTeacherInfo @db_index int, @name nvarchar(255), @alias nvarchar(100), @sex nvarchar(10),
+                                               @designation nvarchar(255), @dept nvarchar(255), @inst nvarchar(255),
+                                               @wpsn nvarchar(100), @joining_date datetime, @email nvarchar(255),
+                                               @mobile nvarchar(50), @address nvarchar(500), @photo varbinary(max),
+                                               @status nvarchar(50)
+AS
+    UPDATE teachers_external SET name = @name, alias = @alias, sex = @sex, designation = @designation, department = @dept,
+                                 institution = @inst, workplace_shortname = @wpsn, joining_date = @joining_date, email = @email,
+                                 mobile = @mobile, address = @address, photo = @photo, status = @status
+    WHERE id = @db_index;
+GO
+
+/* Exam committees and course examiners --------------------------------------------------------------------------- */
+
+/* DBClient.SetExamCommitteeMember (+ @@IDENTITY): always a new row, so the caller sees a new RefID; it replaces the person's
+   earlier row in the committee and, for a chairman, the earlier chairman */
+CREATE PROCEDURE dbo.SetExamCommitteeMember @batch_id int, @term int, @member_id int, @is_external bit, @role nvarchar(20), @rank int
+AS
+    DELETE FROM exam_committee_member_details WHERE ref IN
+        (SELECT id FROM exam_committee_members WHERE batch_id = @batch_id AND term = @term
+         AND ((member_id = @member_id AND is_external = @is_external) OR (role = 'Chairman' AND @role = 'Chairman')));
+    DELETE FROM exam_committee_members WHERE batch_id = @batch_id AND term = @term
+         AND ((member_id = @member_id AND is_external = @is_external) OR (role = 'Chairman' AND @role = 'Chairman'));
+    INSERT INTO exam_committee_members (batch_id, term, member_id, is_external, role, rank)
+    VALUES (@batch_id, @term, @member_id, @is_external, @role, @rank);
+GO
+
+/* DBClient.RemoveExamCommitteeMember */
+CREATE PROCEDURE dbo.RemoveExamCommitteeMember @id int
+AS
+    DELETE FROM exam_committee_member_details WHERE ref = @id;
+    DELETE FROM exam_committee_members WHERE id = @id;
+GO
+
+/* DBClient.CheckExamCommitteeMemberDetailsTableAffinity */
+CREATE PROCEDURE dbo.CheckExamCommitteeMemberDetailsTableAffinity @ref int
+AS
+    IF NOT EXISTS (SELECT ref FROM exam_committee_member_details WHERE ref = @ref)
+        INSERT INTO exam_committee_member_details (ref) VALUES (@ref);
+GO
+
+/* DBClient.SetExamCommitteeMemberIsFinalized */
+CREATE PROCEDURE dbo.SetExamCommitteeMemberIsFinalized @id int, @is_finalized bit
+AS
+    UPDATE exam_committee_members SET is_finalized = @is_finalized WHERE id = @id;
+GO
+
+/* DBClient.SetExamCommitteeMemberRemarks */
+CREATE PROCEDURE dbo.SetExamCommitteeMemberRemarks @id int, @remarks nvarchar(max)
+AS
+    UPDATE exam_committee_member_details SET remarks = @remarks WHERE ref = @id;
+GO
+
+/* DBClient.SetCourseExaminer (+ @@IDENTITY): a new row for the slot (batch, course, order), replacing the examiner it held */
+CREATE PROCEDURE dbo.SetCourseExaminer @batch_id int, @course_id nvarchar(100), @examiner_order int, @examiner_id int, @is_external bit
+AS
+    DELETE FROM course_examiners_details WHERE ref IN
+        (SELECT id FROM course_examiners WHERE batch_id = @batch_id AND course_id = @course_id AND examiner_order = @examiner_order);
+    DELETE FROM course_examiners WHERE batch_id = @batch_id AND course_id = @course_id AND examiner_order = @examiner_order;
+    INSERT INTO course_examiners (batch_id, course_id, examiner_order, examiner_id, is_external)
+    VALUES (@batch_id, @course_id, @examiner_order, @examiner_id, @is_external);
+GO
+
+/* DBClient.RemoveCourseExaminer */
+CREATE PROCEDURE dbo.RemoveCourseExaminer @id int
+AS
+    DELETE FROM course_examiners_details WHERE ref = @id;
+    DELETE FROM course_examiners WHERE id = @id;
+GO
+
+/* DBClient.CheckCourseExaminerDetailsTableAffinity */
+CREATE PROCEDURE dbo.CheckCourseExaminerDetailsTableAffinity @ref int
+AS
+    IF NOT EXISTS (SELECT ref FROM course_examiners_details WHERE ref = @ref)
+        INSERT INTO course_examiners_details (ref) VALUES (@ref);
+GO
+
+/* DBClient.SetCourseExaminerIsFinalized */
+CREATE PROCEDURE dbo.SetCourseExaminerIsFinalized @id int, @is_finalized bit
+AS
+    UPDATE course_examiners SET is_finalized = @is_finalized WHERE id = @id;
+GO
+
+/* DBClient.SetCourseExaminerRemarks */
+CREATE PROCEDURE dbo.SetCourseExaminerRemarks @id int, @remarks nvarchar(max)
+AS
+    UPDATE course_examiners_details SET remarks = @remarks WHERE ref = @id;
+GO
+
+/* Chronicle ------------------------------------------------------------------------------------------------------ */
+
+/* DBClient.AddEventToChronicle */
+CREATE PROCEDURE dbo.AddEventToChronicle @event_key nvarchar(100), @event_data nvarchar(max), @description nvarchar(max)
+AS
+    INSERT INTO chronicles (event_key, event_data, description) VALUES (@event_key, @event_data, @description);
+GO
+
+/* DBClient.AddDistinctEventToChronicle: nothing when the key already holds the same data */
+CREATE PROCEDURE dbo.AddDistinctEventToChronicle @event_key nvarchar(100), @event_data nvarchar(max), @description nvarchar(max)
+AS
+    IF NOT EXISTS (SELECT id FROM chronicles WHERE event_key = @event_key AND event_data = @event_data)
+        INSERT INTO chronicles (event_key, event_data, description) VALUES (@event_key, @event_data, @description);
+GO
+
+/* DBClient.RemoveEventToChronicle(event_id) */
+CREATE PROCEDURE dbo.RemoveEventFromChronicle @id int
+AS
+    DELETE FROM chronicles WHERE id = @id;
+GO
+
+/* DBClient.RemoveEventsToChronicle(event_key, before, keep): the key's events older than @before, but never its newest @keep */
+CREATE PROCEDURE dbo.RemoveEventsFromChronicle @event_key nvarchar(100), @before datetime, @keep int
+AS
+    DELETE FROM chronicles
+    WHERE event_key = @event_key AND event_datetime < @before
+      AND id NOT IN (SELECT TOP (@keep) id FROM chronicles WHERE event_key = @event_key ORDER BY event_datetime DESC, id DESC);
+GO
+
+/* Maintenance ---------------------------------------------------------------------------------------------------- */
+
+/* DBClient.MasterReset: for its key only (compared byte for byte), deletes all data; the settings of group 'DB' (database_version,
+   DBSyncKey) stay */
+CREATE PROCEDURE dbo.MasterReset @key nvarchar(100)
+AS
+    IF @key IS NULL OR CONVERT(varbinary(200), @key) <> CONVERT(varbinary(200), N'MASTER_RESET_KEY_PLACEHOLDER')
+    BEGIN
+        RAISERROR('MasterReset refused: wrong key.', 16, 1);
+        RETURN;
+    END
+    DELETE FROM settings WHERE settings_group <> 'DB';
+    DELETE FROM varsity_info; DELETE FROM department_info; DELETE FROM images; DELETE FROM batchwise_settings;
+    DELETE FROM report_settings; DELETE FROM studentwise_settings; DELETE FROM chronicles;
+    DELETE FROM degrees; DELETE FROM courses; DELETE FROM course_versions; DELETE FROM grade_scale_schemas;
+    DELETE FROM repeat_policies; DELETE FROM custom_mds_templates; DELETE FROM halls;
+    DELETE FROM batches; DELETE FROM batches_custom_term_names; DELETE FROM batch_term_schedules;
+    DELETE FROM result_visibility_for_students; DELETE FROM curriculum; DELETE FROM batches_concentrations;
+    DELETE FROM concentration_curriculum; DELETE FROM students_concentration_membership; DELETE FROM students_course_enrollments;
+    DELETE FROM batches_group_types; DELETE FROM batches_groups; DELETE FROM students_group_membership;
+    DELETE FROM students; DELETE FROM students_personal_info; DELETE FROM students_extracurricular_info; DELETE FROM readmitters;
+    DELETE FROM year_droppers; DELETE FROM year_droppers_records; DELETE FROM student_notes; DELETE FROM previous_academic_records;
+    DELETE FROM internship_trainings; DELETE FROM internship_trainings_participants; DELETE FROM theses_projects;
+    DELETE FROM theses_projects_contributors; DELETE FROM marks; DELETE FROM marks_edit_history; DELETE FROM backlog_history;
+    DELETE FROM teachers; DELETE FROM teachers_external; DELETE FROM exam_committee_members;
+    DELETE FROM exam_committee_member_details; DELETE FROM course_examiners; DELETE FROM course_examiners_details;
+GO
+
+/* DBClient.ShrinkDatabase */
+CREATE PROCEDURE dbo.ShrinkDatabase
+AS
+    DBCC SHRINKDATABASE (0);
+GO

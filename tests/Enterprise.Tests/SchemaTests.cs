@@ -19,7 +19,7 @@ namespace Enterprise.Tests
         /// land, a call to an NRCDB procedure or function that NRCDB.sql does not create yet is passed over. The issue
         /// that lands them sets its flag to false, and from then on every such call is held against the script.
         /// </summary>
-        private static readonly bool NrcdbProceduresToCome = true;
+        private static readonly bool NrcdbProceduresToCome = false;
         private static readonly bool NrcdbFunctionsToCome = true;
 
         private const string Credentials = "MIBENIXCredentials", Main = "NRCDB";
