@@ -620,6 +620,632 @@ GO
 /*  Functions                                                                                                       */
 /* ---------------------------------------------------------------------------------------------------------------- */
 
+/*  Each function is created after the functions it calls. The result functions rest on a few rules written once:
+    GetResultProcessingFlag, IsThirdExaminerNeededForMarks and CalculateFinalExamMarks (the settings and the final-exam
+    rule of ResultProcessingSettings and ResultProcessor), GetCurrentBatchOfStudent (Student.CurrentBatch),
+    GetStudentsOfBatch (the student list of DBClient.GetStudentListOfBatch as ResultProcessor asks for it),
+    GetCourseOfBatch (the catalogue row of a batch's course) and EvaluateStudentCourse (a student's marks in a course
+    against the course's mark distribution schema, by the rules of MarkDistributionSchema, MarkElement, BestOfGroup and
+    Attendance). */
+
+/* Settings --------------------------------------------------------------------------------------------------------- */
+
+/* A ResultProcessing flag of the settings table, read as ResultProcessingSettings reads it (ToBool with a default);
+   called by GetStudentsOfBatch. */
+CREATE FUNCTION dbo.GetResultProcessingFlag (@property nvarchar(100), @default bit)
+RETURNS bit
+AS
+BEGIN
+    DECLARE @value nvarchar(max) = (SELECT LTRIM(RTRIM(value)) FROM settings
+                                    WHERE settings_group = 'ResultProcessing' AND property = @property);
+    RETURN CASE WHEN @value IN ('true', '1') THEN 1 WHEN @value IN ('false', '0') THEN 0 ELSE @default END;
+END
+GO
+
+/* ResultProcessor.IsThirdExaminerNeeded(ex1, ex2, final_exam_marks) with the settings MinDiffBtn1Ex&2ExToCall3Ex (0.1 to
+   0.5, else 0.2) and FinalExaminersMarksComparison ('G': greater, else greater or equal); called by
+   CalculateFinalExamMarks and EvaluateStudentCourse. */
+CREATE FUNCTION dbo.IsThirdExaminerNeededForMarks (@ex1 float, @ex2 float, @final_exam_marks float)
+RETURNS bit
+AS
+BEGIN
+    DECLARE @min_diff float = TRY_CAST((SELECT value FROM settings
+                                        WHERE settings_group = 'ResultProcessing' AND property = 'MinDiffBtn1Ex&2ExToCall3Ex') AS float);
+    IF @min_diff IS NULL OR @min_diff < 0.1 OR @min_diff > 0.5
+        SET @min_diff = 0.2;
+
+    IF (SELECT UPPER(value) FROM settings WHERE settings_group = 'ResultProcessing' AND property = 'FinalExaminersMarksComparison') = 'G'
+        RETURN CASE WHEN ABS(@ex1 - @ex2) > @final_exam_marks * @min_diff THEN 1 ELSE 0 END;
+    RETURN CASE WHEN ABS(@ex1 - @ex2) >= @final_exam_marks * @min_diff THEN 1 ELSE 0 END;
+END
+GO
+
+/* ResultProcessor.CalculateFinalExamMarks(final_exam, ex1, ex2, ex3): the examiners' raw marks (NULL where the C# side
+   has NaN) converted from @marks to @convert_to; NULL when neither examiner 1 nor 2 gave marks. Called by
+   EvaluateStudentCourse. */
+CREATE FUNCTION dbo.CalculateFinalExamMarks (@marks float, @convert_to float, @ex1 float, @ex2 float, @ex3 float)
+RETURNS float
+AS
+BEGIN
+    DECLARE @c1 float = @ex1 * @convert_to / NULLIF(@marks, 0),
+            @c2 float = @ex2 * @convert_to / NULLIF(@marks, 0),
+            @c3 float = @ex3 * @convert_to / NULLIF(@marks, 0);
+
+    IF @ex1 IS NULL OR @ex2 IS NULL
+        RETURN ISNULL(@c1, @c2);
+
+    IF @ex3 IS NULL OR dbo.IsThirdExaminerNeededForMarks(@ex1, @ex2, @marks) = 0
+        RETURN (@c1 + @c2) / 2;
+
+    -- three examiners: the two closer marks are averaged, the upper pair on a tie
+    DECLARE @high float, @middle float, @low float;
+    SELECT @high = MAX(CASE WHEN n = 1 THEN v END), @middle = MAX(CASE WHEN n = 2 THEN v END), @low = MAX(CASE WHEN n = 3 THEN v END)
+    FROM (SELECT v, ROW_NUMBER() OVER (ORDER BY v DESC) AS n FROM (VALUES (@c1), (@c2), (@c3)) AS t(v)) AS sorted;
+
+    RETURN CASE WHEN @high - @middle <= @middle - @low THEN (@high + @middle) / 2 ELSE (@middle + @low) / 2 END;
+END
+GO
+
+/* University and department ---------------------------------------------------------------------------------------- */
+
+/* DBClient.LoadVarsityInfo (DBClient.2.cs) */
+CREATE FUNCTION dbo.LoadVarsityInfo ()
+RETURNS TABLE
+AS
+RETURN
+    SELECT TOP 1 varsity_name, varsity_shortname, varsity_address, varsity_web, varsity_email, varsity_telephone, varsity_fax
+    FROM varsity_info;
+GO
+
+/* Department.LoadDepartmentInfo */
+CREATE FUNCTION dbo.LoadDepartmentInfo ()
+RETURNS TABLE
+AS
+RETURN
+    SELECT TOP 1 department_type, department_id, faculty_id, department_name, department_shortname,
+                 department_fulltitleformat, department_shorttitleformat, faculty_name, department_head
+    FROM department_info;
+GO
+
+/* Grading schemes and repeat policies ----------------------------------------------------------------------------- */
+
+/* DBClient.LoadGradingSchema; reads GradeScaleSchema.ToXML: <grade_scale_schema><grades><grade from to grade_point grade_letter/> */
+CREATE FUNCTION dbo.LoadGradingSchema (@schema_name nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT g.value('@from', 'nvarchar(20)') AS range_start,
+           g.value('@to', 'nvarchar(20)') AS range_end,
+           g.value('@grade_point', 'nvarchar(20)') AS grade_point,
+           g.value('@grade_letter', 'nvarchar(20)') AS grade_letter
+    FROM grade_scale_schemas s CROSS APPLY s.schema_definition.nodes('/grade_scale_schema/grades/grade') AS x(g)
+    WHERE s.schema_name = @schema_name;
+GO
+
+/* DBClient.LoadRepeatPolicy; reads RepeatPolicy.ToXML */
+CREATE FUNCTION dbo.LoadRepeatPolicy (@policy_name nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT p.value('@use_repeat_policy', 'nvarchar(10)') AS urp,
+           p.value('(maximum_repeat_policy/@use_maximum_repeat_policy)[1]', 'nvarchar(10)') AS umrp,
+           p.value('(deduct_policy/@use_deduct_policy)[1]', 'nvarchar(10)') AS udp,
+           p.value('(fixed_grade_policy/@use_fixed_grade_policy)[1]', 'nvarchar(10)') AS ufgp,
+           p.value('(maximum_repeat_policy/@maximum_repeat)[1]', 'nvarchar(20)') AS mrp_mr,
+           p.value('(maximum_repeat_policy/@fixed_grade)[1]', 'nvarchar(20)') AS mrp_fg,
+           p.value('(maximum_repeat_policy/@maximum_grade)[1]', 'nvarchar(20)') AS mrp_mg,
+           p.value('(deduct_policy/@number_to_deduct)[1]', 'nvarchar(20)') AS dp_ntd,
+           p.value('(deduct_policy/@maximum_grade)[1]', 'nvarchar(20)') AS dp_mg,
+           p.value('(deduct_policy/@fixed_grade_if_F)[1]', 'nvarchar(10)') AS dp_fgif,
+           p.value('(deduct_policy/@fixed_grade)[1]', 'nvarchar(20)') AS dp_fg,
+           p.value('(deduct_policy/@repeat_if_F)[1]', 'nvarchar(10)') AS dp_rif,
+           p.value('(fixed_grade_policy/@fixed_grade)[1]', 'nvarchar(20)') AS fgp_fg
+    FROM repeat_policies r CROSS APPLY r.policy_definition.nodes('/repeat_policy') AS x(p)
+    WHERE r.policy_name = @policy_name;
+GO
+
+/* Students and their batches --------------------------------------------------------------------------------------- */
+
+/* DBClient.GetSessionList (DBClient.4.cs): 2012 gives '2012-13', as Batch.Session */
+CREATE FUNCTION dbo.ToSession (@session_start int)
+RETURNS nvarchar(20)
+AS
+BEGIN
+    RETURN CAST(@session_start AS nvarchar(10)) + '-' + RIGHT('0' + CAST((@session_start + 1) % 100 AS nvarchar(2)), 2);
+END
+GO
+
+/* DBClient.LoadStudentInfo, DBClient.GetStudentListOfBatch; the batch a student is readmitted to, NULL for none */
+CREATE FUNCTION dbo.GetReAdmittedBatch (@student_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT MAX(batch_id) FROM readmitters WHERE student_id = @student_id);
+END
+GO
+
+/* DBClient.LoadStudentInfo, DBClient.GetStudentListOfBatch; the batch a student dropped a year to, NULL for none */
+CREATE FUNCTION dbo.GetDroppedBatch (@student_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT MAX(current_batch_id) FROM year_droppers WHERE student_id = @student_id);
+END
+GO
+
+/* Student.CurrentBatch: the batch dropped to, else readmitted to, else of admission; called by the functions below */
+CREATE FUNCTION dbo.GetCurrentBatchOfStudent (@student_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT COALESCE(dbo.GetDroppedBatch(id), dbo.GetReAdmittedBatch(id), batch_id) FROM students WHERE id = @student_id);
+END
+GO
+
+/* DBClient.GetStudentBatchIDInTerm, WasInTerm, GetStudentResults: the batch of the year-dropping record that covers the
+   term, else the current batch */
+CREATE FUNCTION dbo.GetStudentBatchIDInTerm (@student_id int, @term int)
+RETURNS int
+AS
+BEGIN
+    RETURN ISNULL((SELECT TOP 1 batch_id FROM year_droppers_records
+                   WHERE student_id = @student_id AND term_from <= @term AND term_to >= @term
+                   ORDER BY id DESC),
+                  dbo.GetCurrentBatchOfStudent(@student_id));
+END
+GO
+
+/* DBClient.WasStudentInTerm */
+CREATE FUNCTION dbo.WasInTerm (@batch_id int, @student_id int, @term int)
+RETURNS bit
+AS
+BEGIN
+    RETURN CASE WHEN dbo.GetStudentBatchIDInTerm(@student_id, @term) = @batch_id THEN 1 ELSE 0 END;
+END
+GO
+
+/* DBClient.GetHashtagStudentNoteSearchResults, and the columns DBClient.GetStudentSearchResults reads */
+CREATE FUNCTION dbo.BasicStudentInfoTable ()
+RETURNS TABLE
+AS
+RETURN
+    SELECT id AS db_index, first_name, last_name, roll, student_type, sex, photo, hall AS hall_id,
+           batch_id AS admitted_batch_id, dbo.GetCurrentBatchOfStudent(id) AS current_batch_id, actual_student_id
+    FROM students;
+GO
+
+/* DBClient.GetTotalStudentCount, LoadBatchSummary: the active students whose current batch it is */
+CREATE FUNCTION dbo.GetTotalStudentsOfBatch (@batch_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT COUNT(*) FROM students WHERE is_active = 1 AND dbo.GetCurrentBatchOfStudent(id) = @batch_id);
+END
+GO
+
+/* DBClient.GetTotalMaleStudentCount, LoadBatchSummary */
+CREATE FUNCTION dbo.GetTotalMaleStudentsOfBatch (@batch_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT COUNT(*) FROM students WHERE is_active = 1 AND sex = 'Male' AND dbo.GetCurrentBatchOfStudent(id) = @batch_id);
+END
+GO
+
+/* DBClient.GetTotalFemaleStudentCount, LoadBatchSummary */
+CREATE FUNCTION dbo.GetTotalFemaleStudentsOfBatch (@batch_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT COUNT(*) FROM students WHERE is_active = 1 AND sex = 'Female' AND dbo.GetCurrentBatchOfStudent(id) = @batch_id);
+END
+GO
+
+/* The active students of a batch in a term (-1: any) as DBClient.GetStudentListOfBatch lists them when ResultProcessor
+   asks with the settings IncludeReadmittersTo/From and IncludeYearDroppersTo/From; called by GetCourseResult. */
+CREATE FUNCTION dbo.GetStudentsOfBatch (@batch_id int, @term int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT s.*
+    FROM students s
+    WHERE s.is_active = 1 AND (
+          (s.batch_id = @batch_id
+           AND (dbo.GetResultProcessingFlag('IncludeReadmittersFrom', 0) = 1
+                OR s.id NOT IN (SELECT student_id FROM readmitters WHERE batch_id != @batch_id))
+           AND (dbo.GetResultProcessingFlag('IncludeYearDroppersFrom', 0) = 1
+                OR s.id NOT IN (SELECT student_id FROM year_droppers WHERE current_batch_id != @batch_id)))
+       OR (dbo.GetResultProcessingFlag('IncludeReadmittersTo', 1) = 1
+           AND s.id IN (SELECT student_id FROM readmitters WHERE batch_id = @batch_id)
+           AND s.id NOT IN (SELECT student_id FROM year_droppers WHERE current_batch_id != @batch_id))
+       OR (dbo.GetResultProcessingFlag('IncludeYearDroppersTo', 1) = 1
+           AND s.id IN (SELECT student_id FROM year_droppers WHERE current_batch_id = @batch_id)
+           AND (@term <= 0 OR @term > (SELECT ISNULL(MAX(term_to), 0) FROM year_droppers_records WHERE student_id = s.id)))
+       OR (@term > 0
+           AND s.id IN (SELECT student_id FROM year_droppers_records WHERE batch_id = @batch_id AND term_from <= @term AND term_to >= @term)));
+GO
+
+/* Student activities: <activities><activity cat="arts|sports">text</activity>...</activities>, the text
+   UpdateOrSaveStudentExtracurricularInfo stores; DBClient.LoadStudentsExtraCurricularInfo */
+CREATE FUNCTION dbo.GetStudentActivities (@student_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT a.value('@cat', 'nvarchar(20)') AS cat, a.value('.', 'nvarchar(500)') AS activity
+    FROM students_extracurricular_info e
+         CROSS APPLY (SELECT TRY_CONVERT(xml, e.activities) AS doc) AS d
+         CROSS APPLY d.doc.nodes('/activities/activity') AS x(a)
+    WHERE e.student_id = @student_id;
+GO
+
+/* Courses and curriculum ------------------------------------------------------------------------------------------- */
+
+/* DBClient.GetCourseVersionOfBatch: the batch's own version, else the course_versions range of its session, else 1 */
+CREATE FUNCTION dbo.GetCourseVersionOfBatch (@batch_id int)
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT ISNULL(b.course_version,
+                          ISNULL((SELECT TOP 1 v.version FROM course_versions v
+                                  WHERE v.degree = b.degree AND b.session_start >= v.session_from AND b.session_start <= v.session_to
+                                  ORDER BY v.version DESC), 1))
+            FROM batches b WHERE b.batch_id = @batch_id);
+END
+GO
+
+/* The catalogue row of a batch's course: of the batch's degree and course version, else degree-less, else any row of
+   that course ID; called by LoadCurriculum. */
+CREATE FUNCTION dbo.GetCourseOfBatch (@batch_id int, @course_id nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT TOP 1 co.course_title, co.course_type, co.course_value, co.version, co.degree
+    FROM courses co CROSS JOIN batches b
+    WHERE b.batch_id = @batch_id AND co.course_id = @course_id
+    ORDER BY CASE WHEN co.degree = b.degree AND co.version = dbo.GetCourseVersionOfBatch(@batch_id) THEN 0
+                  WHEN co.degree IS NULL OR co.degree = '' THEN 1
+                  ELSE 2 END;
+GO
+
+/* DBClient.LoadCurriculum; also the curriculum rows of the functions below */
+CREATE FUNCTION dbo.LoadCurriculum (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT c.id AS db_index, c.batch_id, c.course_id, ISNULL(c.batch_specific_course_title, co.course_title) AS course_title,
+           co.course_type, co.course_value, co.version AS course_version, c.term, c.credits, c.credit_hours, c.is_elective,
+           c.exam_held, c.exam_held_on, c.remarks, c.is_marks_finalized, c.course_teachers, c.mark_distribution_schema
+    FROM curriculum c OUTER APPLY dbo.GetCourseOfBatch(c.batch_id, c.course_id) co
+    WHERE c.batch_id = @batch_id;
+GO
+
+/* DBClient.LoadTermCurriculum */
+CREATE FUNCTION dbo.LoadTermCurriculum (@batch_id int, @term int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT * FROM dbo.LoadCurriculum(@batch_id) WHERE term = @term;
+GO
+
+/* DBClient.GetTotalCurriculumCredits */
+CREATE FUNCTION dbo.GetTotalBatchCredits (@batch_id int)
+RETURNS float
+AS
+BEGIN
+    RETURN (SELECT SUM(credits) FROM curriculum WHERE batch_id = @batch_id);
+END
+GO
+
+/* DBClient.GetTermCredits */
+CREATE FUNCTION dbo.GetBatchTermCredits (@batch_id int, @term int)
+RETURNS float
+AS
+BEGIN
+    RETURN (SELECT SUM(credits) FROM curriculum WHERE batch_id = @batch_id AND term = @term);
+END
+GO
+
+/* DBClient.GetNotAssignedCourses: the courses of the batch's degree and course version (as CountTotalAssignableCourses
+   counts them) that its curriculum lacks */
+CREATE FUNCTION dbo.GetNotAssignedCourses (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT co.course_id, co.course_title, co.course_type, co.course_value
+    FROM courses co JOIN batches b ON b.batch_id = @batch_id
+    WHERE co.degree = b.degree AND co.version = dbo.GetCourseVersionOfBatch(@batch_id)
+      AND co.course_id NOT IN (SELECT course_id FROM curriculum WHERE batch_id = @batch_id);
+GO
+
+/* DBClient.IsCourseInCurriculum: whether a batch's curriculum holds that version of the course */
+CREATE FUNCTION dbo.IsCourseInCurriculum (@course_id nvarchar(100), @version int)
+RETURNS bit
+AS
+BEGIN
+    RETURN CASE WHEN EXISTS (SELECT 1 FROM batches b CROSS APPLY dbo.LoadCurriculum(b.batch_id) c
+                             WHERE c.course_id = @course_id AND c.course_version = @version) THEN 1 ELSE 0 END;
+END
+GO
+
+/* DBClient.GetCurriculumInclusionData: the batches whose curriculum holds that version of the course (@degree NULL: of any degree) */
+CREATE FUNCTION dbo.GetCurriculumInclusionData (@course_id nvarchar(100), @version int, @degree nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT b.batch_id, b.batch_name, b.degree, b.session_start, b.custom_session_name, c.db_index AS curriculum_course_id, c.term
+    FROM batches b CROSS APPLY dbo.LoadCurriculum(b.batch_id) c
+    WHERE c.course_id = @course_id AND c.course_version = @version AND (@degree IS NULL OR b.degree = @degree);
+GO
+
+/* DBClient.LoadCourseTeachers, LoadCourseTeachers2, LoadCourseTeachers3; reads AssignedCourse.CourseTeachersToXML
+   (remarks: a remarks attribute, if any) */
+CREATE FUNCTION dbo.LoadCourseTeachers (@batch_id int, @course_id nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT TRY_CAST(t.value('.', 'nvarchar(50)') AS int) AS teacher_id,
+           CAST(CASE WHEN t.value('@is_external', 'nvarchar(10)') IN ('true', '1') THEN 1 ELSE 0 END AS bit) AS is_external,
+           t.value('@remarks', 'nvarchar(max)') AS remarks
+    FROM curriculum c CROSS APPLY c.course_teachers.nodes('/course_teachers/course_teacher') AS x(t)
+    WHERE c.batch_id = @batch_id AND c.course_id = @course_id;
+GO
+
+/* DBClient.LoadTeacherCourses: the curriculum courses a teacher teaches, of current batches only if @current_only */
+CREATE FUNCTION dbo.LoadTeacherCourses (@index int, @is_external bit, @current_only bit)
+RETURNS TABLE
+AS
+RETURN
+    SELECT c.batch_id, c.course_id, c.course_title, c.course_type, c.course_value, c.course_version, c.term, c.credits,
+           c.credit_hours, c.course_teachers, c.mark_distribution_schema
+    FROM batches b CROSS APPLY dbo.LoadCurriculum(b.batch_id) c
+    WHERE (@current_only = 0 OR b.is_current = 1)
+      AND EXISTS (SELECT 1 FROM dbo.LoadCourseTeachers(b.batch_id, c.course_id) t
+                  WHERE t.teacher_id = @index AND t.is_external = @is_external);
+GO
+
+/* Marks and results ------------------------------------------------------------------------------------------------ */
+
+/* DBClient.GetObtainedMarkElements; reads the marks XML <mark_elements><mark_element element_type title marks/> */
+CREATE FUNCTION dbo.GetObtainedMarkElements (@student_id int, @course_id nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT e.value('@element_type', 'nvarchar(50)') AS element_type,
+           e.value('@title', 'nvarchar(255)') AS title,
+           e.value('@marks', 'nvarchar(50)') AS marks
+    FROM marks m CROSS APPLY m.marks.nodes('/mark_elements/mark_element') AS x(e)
+    WHERE m.student_id = @student_id AND m.course_id = @course_id;
+GO
+
+/* A student's marks row of a course, evaluated against the course's mark distribution schema: the marks obtained are
+   the sum of the schema's parts (attendance, standalone elements, best-of groups, the final exam), each converted as
+   Attendance, MarkElement, BestOfGroup and CalculateFinalExamMarks convert it, NULL when no part has marks; the
+   evaluation is incomplete when some part has none (the final exam: examiner 1 or 2). Without a marks row the student
+   counts as attended, Regular, not repeated (the marks table's defaults). Called by GetCourseResult and
+   GetStudentResults. */
+CREATE FUNCTION dbo.EvaluateStudentCourse (@student_id int, @course_id nvarchar(100), @mds xml)
+RETURNS @result TABLE (attended bit, repeat_count int, attendance_type nvarchar(20), marks_obtained float NULL,
+                       third_examiner_needed bit, incomplete_evaluation bit)
+AS
+BEGIN
+    -- the marks entered (unreadable ones, NaN among them, are not entered)
+    DECLARE @entered TABLE (element_type nvarchar(50), title nvarchar(255), marks float);
+    INSERT INTO @entered (element_type, title, marks)
+    SELECT element_type, title, TRY_CAST(marks AS float) FROM dbo.GetObtainedMarkElements(@student_id, @course_id)
+    WHERE TRY_CAST(marks AS float) IS NOT NULL;
+
+    -- the schema's elements, standalone (group_name NULL) and in best-of groups; unreadable ones are left out, as Load does
+    DECLARE @elements TABLE (group_name nvarchar(255), element_type nvarchar(50), title nvarchar(255), marks float,
+                             convert_to float, converted float);
+    INSERT INTO @elements (group_name, element_type, title, marks, convert_to)
+    SELECT NULL, x.value('@element_type', 'nvarchar(50)'), x.value('@title', 'nvarchar(255)'),
+           TRY_CAST(x.value('@marks', 'nvarchar(50)') AS float), TRY_CAST(x.value('@convert_to', 'nvarchar(50)') AS float)
+    FROM @mds.nodes('/mark_distribution/mark_elements/mark_element') AS n(x);
+    INSERT INTO @elements (group_name, element_type, title, marks, convert_to)
+    SELECT g.value('@group_name', 'nvarchar(255)'), x.value('@element_type', 'nvarchar(50)'), x.value('@title', 'nvarchar(255)'),
+           TRY_CAST(x.value('@marks', 'nvarchar(50)') AS float), TRY_CAST(x.value('@convert_to', 'nvarchar(50)') AS float)
+    FROM @mds.nodes('/mark_distribution/mark_elements/best_of_group') AS ng(g) CROSS APPLY g.nodes('mark_element') AS n(x);
+    DELETE FROM @elements WHERE marks IS NULL OR convert_to IS NULL;
+
+    -- MarkElement.Converted: marks obtained x ConvertTo / Marks (the final exam is converted by CalculateFinalExamMarks)
+    UPDATE el SET converted = e.marks * el.convert_to / NULLIF(el.marks, 0)
+    FROM @elements el CROSS APPLY (SELECT TOP 1 marks FROM @entered
+                                   WHERE element_type = el.element_type AND title = el.title) AS e
+    WHERE el.element_type != 'finalexam';
+
+    -- each part of the schema: its converted marks (NULL: none entered) and whether its marks are all in
+    DECLARE @parts TABLE (converted float, is_complete bit);
+
+    -- attendance counts when its marks are above 0; it converts to its own marks
+    IF TRY_CAST(@mds.value('(/mark_distribution/mark_elements/attendance/@marks)[1]', 'nvarchar(50)') AS float) > 0
+        INSERT INTO @parts (converted, is_complete)
+        SELECT MAX(marks), CASE WHEN COUNT(*) > 0 THEN 1 ELSE 0 END FROM @entered WHERE element_type = 'attendance';
+
+    INSERT INTO @parts (converted, is_complete)
+    SELECT converted, CASE WHEN converted IS NULL THEN 0 ELSE 1 END
+    FROM @elements WHERE group_name IS NULL AND element_type != 'finalexam';
+
+    -- BestOfGroup.Converted: the best BestOf (0 or too many: all) converted marks, a missing one as 0, summed (averaged
+    -- if DoAverage) and scaled from the best elements' own ConvertTo to the group's ConvertTo (0: left at that scale)
+    DECLARE @groups TABLE (group_name nvarchar(255), convert_to float, do_average bit, best_of int, counted int);
+    INSERT INTO @groups (group_name, convert_to, do_average, best_of)
+    SELECT x.value('@group_name', 'nvarchar(255)'), ISNULL(TRY_CAST(x.value('@convert_to', 'nvarchar(50)') AS float), 0),
+           CASE WHEN x.value('@do_average', 'nvarchar(10)') IN ('true', '1') THEN 1 ELSE 0 END,
+           ISNULL(TRY_CAST(x.value('@best_of', 'nvarchar(20)') AS int), 0)
+    FROM @mds.nodes('/mark_distribution/mark_elements/best_of_group') AS n(x);
+    UPDATE g SET counted = CASE WHEN g.best_of > 0 AND g.best_of < e.n THEN g.best_of ELSE e.n END
+    FROM @groups g JOIN (SELECT group_name, COUNT(*) AS n FROM @elements GROUP BY group_name) AS e ON e.group_name = g.group_name;
+
+    INSERT INTO @parts (converted, is_complete)
+    SELECT CASE WHEN has_marks = 1 AND full_scale > 0
+                THEN obtained * (CASE WHEN convert_to > 0 THEN convert_to ELSE full_scale END) / full_scale END,
+           has_marks
+    FROM (SELECT g.convert_to,
+                 MAX(CASE WHEN e.converted IS NULL THEN 0 ELSE 1 END) AS has_marks,
+                 SUM(CASE WHEN e.marks_rank <= g.counted THEN ISNULL(e.converted, 0) ELSE 0 END)
+                     / CASE WHEN g.do_average = 1 THEN g.counted ELSE 1 END AS obtained,
+                 SUM(CASE WHEN e.scale_rank <= g.counted THEN e.convert_to ELSE 0 END)
+                     / CASE WHEN g.do_average = 1 THEN g.counted ELSE 1 END AS full_scale
+          FROM @groups g
+               JOIN (SELECT group_name, convert_to, converted,
+                            ROW_NUMBER() OVER (PARTITION BY group_name ORDER BY ISNULL(converted, 0) DESC) AS marks_rank,
+                            ROW_NUMBER() OVER (PARTITION BY group_name ORDER BY convert_to DESC) AS scale_rank
+                     FROM @elements) AS e ON e.group_name = g.group_name
+          GROUP BY g.group_name, g.convert_to, g.do_average, g.counted) AS grp;
+
+    -- the final exam: examiner 1, 2 and 3's raw marks, titled MarkElement.Examiner1Title..Examiner3Title
+    DECLARE @third_examiner_needed bit = 0;
+    DECLARE @fe_marks float, @fe_convert_to float;
+    SELECT TOP 1 @fe_marks = marks, @fe_convert_to = convert_to FROM @elements WHERE group_name IS NULL AND element_type = 'finalexam';
+    IF @fe_marks IS NOT NULL
+    BEGIN
+        DECLARE @ex1 float = (SELECT TOP 1 marks FROM @entered WHERE element_type = 'finalexam' AND title = 'Examiner 1'),
+                @ex2 float = (SELECT TOP 1 marks FROM @entered WHERE element_type = 'finalexam' AND title = 'Examiner 2'),
+                @ex3 float = (SELECT TOP 1 marks FROM @entered WHERE element_type = 'finalexam' AND title = 'Examiner 3');
+
+        INSERT INTO @parts (converted, is_complete)
+        VALUES (dbo.CalculateFinalExamMarks(@fe_marks, @fe_convert_to, @ex1, @ex2, @ex3),
+                CASE WHEN @ex1 IS NOT NULL AND @ex2 IS NOT NULL THEN 1 ELSE 0 END);
+
+        IF @ex1 IS NOT NULL AND @ex2 IS NOT NULL AND @ex3 IS NULL
+            SET @third_examiner_needed = dbo.IsThirdExaminerNeededForMarks(@ex1, @ex2, @fe_marks);
+    END
+
+    DECLARE @attended bit = 1, @repeat_count int = 0, @attendance_type nvarchar(20) = 'Regular';
+    SELECT @attended = ISNULL(attended, 1), @repeat_count = ISNULL(repeat_count, 0), @attendance_type = ISNULL(attendance_type, 'Regular')
+    FROM marks WHERE student_id = @student_id AND course_id = @course_id;
+
+    INSERT INTO @result (attended, repeat_count, attendance_type, marks_obtained, third_examiner_needed, incomplete_evaluation)
+    SELECT @attended, @repeat_count, @attendance_type, SUM(converted), @third_examiner_needed,
+           CASE WHEN SUM(converted) IS NOT NULL AND MIN(CAST(is_complete AS int)) = 0 THEN 1 ELSE 0 END
+    FROM @parts;
+
+    RETURN;
+END
+GO
+
+/* DBClient.LoadCourseResults (ResultProcessor.GetCourseResult, GetCourseResultForAnalysis): the course's result of
+   each student of the batch in the course's term */
+CREATE FUNCTION dbo.GetCourseResult (@batch_id int, @course_id nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT s.id AS student_index, s.batch_id, s.actual_student_id, s.roll, s.hall, s.sex, s.first_name, s.last_name,
+           LTRIM(RTRIM(ISNULL(s.first_name, ''))) + ' ' + LTRIM(RTRIM(ISNULL(s.last_name, ''))) AS name,
+           r.attended, r.repeat_count, r.attendance_type, r.marks_obtained, r.third_examiner_needed, r.incomplete_evaluation
+    FROM curriculum c
+         CROSS APPLY dbo.GetStudentsOfBatch(c.batch_id, ISNULL(c.term, -1)) s
+         CROSS APPLY dbo.EvaluateStudentCourse(s.id, c.course_id, c.mark_distribution_schema) r
+    WHERE c.batch_id = @batch_id AND c.course_id = @course_id;
+GO
+
+/* DBClient.LoadCourseMarksTabulation (ResultProcessor.GetCourseMarksTabulation, GetCourseMarksTabulationforQMI) */
+CREATE FUNCTION dbo.GetCourseTabulation (@batch_id int, @course_id nvarchar(100))
+RETURNS TABLE
+AS
+RETURN
+    SELECT r.student_index, r.batch_id, r.actual_student_id, r.name, r.roll, r.hall, r.sex, r.marks_obtained, r.repeat_count,
+           r.attended, r.attendance_type, r.third_examiner_needed, m.marks AS marks_details
+    FROM dbo.GetCourseResult(@batch_id, @course_id) r
+         LEFT JOIN marks m ON m.student_id = r.student_index AND m.course_id = @course_id;
+GO
+
+/* The results of every course of the batch whose exam is held; called by the three lists below */
+CREATE FUNCTION dbo.GetBatchCourseResults (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT r.student_index, r.batch_id, r.actual_student_id, r.roll, r.hall, r.sex, r.name, c.course_id, c.course_title, c.term,
+           r.attended, r.third_examiner_needed, r.incomplete_evaluation
+    FROM dbo.LoadCurriculum(@batch_id) c CROSS APPLY dbo.GetCourseResult(@batch_id, c.course_id) r
+    WHERE c.exam_held = 1;
+GO
+
+/* DBClient.GetIncompleteEvaluationList (ResultProcessor.GetIncompleteEvaluationList) */
+CREATE FUNCTION dbo.GetIncompleteEvaluationList (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT student_index, batch_id, actual_student_id, roll, hall, sex, name, course_id, course_title, term
+    FROM dbo.GetBatchCourseResults(@batch_id) WHERE attended = 1 AND incomplete_evaluation = 1;
+GO
+
+/* DBClient.GetThirdExaminerNeededList (ResultProcessor.GetThirdExaminerNeededList) */
+CREATE FUNCTION dbo.GetThirdExaminerNeededList (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT student_index, batch_id, actual_student_id, roll, hall, sex, name, course_id, course_title, term
+    FROM dbo.GetBatchCourseResults(@batch_id) WHERE attended = 1 AND third_examiner_needed = 1;
+GO
+
+/* DBClient.GetExamSkippersList (ResultProcessor.GetExamSkipperList) */
+CREATE FUNCTION dbo.GetExamSkippersList (@batch_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT student_index, batch_id, actual_student_id, roll, hall, sex, name, course_id, course_title, term
+    FROM dbo.GetBatchCourseResults(@batch_id) WHERE attended = 0;
+GO
+
+/* DBClient.LoadStudentResults (ResultProcessor.GetStudentResults, LoadStudentResults): the student's result in each
+   curriculum course of the batch the student was in at the course's term */
+CREATE FUNCTION dbo.GetStudentResults (@student_id int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT c.db_index AS curriculum_course_index, c.term, c.is_elective, c.course_id, c.course_title, c.course_type,
+           c.course_value, c.credits, c.exam_held, r.repeat_count, r.attended, r.attendance_type, r.marks_obtained AS marks,
+           r.third_examiner_needed, r.incomplete_evaluation
+    FROM batches b
+         CROSS APPLY dbo.LoadCurriculum(b.batch_id) c
+         CROSS APPLY dbo.EvaluateStudentCourse(@student_id, c.course_id, c.mark_distribution_schema) r
+    WHERE b.batch_id = dbo.GetStudentBatchIDInTerm(@student_id, c.term);
+GO
+
+/* DBClient.LoadStudentTermResults */
+CREATE FUNCTION dbo.GetStudentTermResults (@student_id int, @term int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT * FROM dbo.GetStudentResults(@student_id) WHERE term = @term;
+GO
+
+/* DBClient.LoadStudentTermRangeResults */
+CREATE FUNCTION dbo.GetStudentTermRangeResults (@student_id int, @term_start int, @term_end int)
+RETURNS TABLE
+AS
+RETURN
+    SELECT * FROM dbo.GetStudentResults(@student_id) WHERE term >= @term_start AND term <= @term_end;
+GO
+
+/* DBClient.GetMarksObtainedFromSchema: the marks obtained in the course, NULL when none */
+CREATE FUNCTION dbo.GetMarksObtainedFromSchema (@student_id int, @course_id nvarchar(100))
+RETURNS float
+AS
+BEGIN
+    RETURN (SELECT TOP 1 marks FROM dbo.GetStudentResults(@student_id) WHERE course_id = @course_id ORDER BY term DESC);
+END
+GO
+
+/* DBClient.GetMarksObtained (ResultProcessor.GetMarks): the marks table keeps no total, so the marks are the schema's */
+CREATE FUNCTION dbo.GetMarksObtained (@student_id int, @course_id nvarchar(100))
+RETURNS float
+AS
+BEGIN
+    RETURN dbo.GetMarksObtainedFromSchema(@student_id, @course_id);
+END
+GO
+
+/* DBClient.IsThirdExaminerNeeded */
+CREATE FUNCTION dbo.IsThirdExaminerNeeded (@student_id int, @course_id nvarchar(100))
+RETURNS bit
+AS
+BEGIN
+    RETURN ISNULL((SELECT TOP 1 third_examiner_needed FROM dbo.GetStudentResults(@student_id)
+                   WHERE course_id = @course_id ORDER BY term DESC), 0);
+END
+GO
 
 /* ---------------------------------------------------------------------------------------------------------------- */
 /*  Procedures                                                                                                      */

@@ -14,14 +14,6 @@ namespace Enterprise.Tests
     /// </summary>
     public class SchemaTests
     {
-        /// <summary>
-        /// NRCDB's procedures (schema issue 2 of 3) and functions (schema issue 3 of 3) are still to come: until they
-        /// land, a call to an NRCDB procedure or function that NRCDB.sql does not create yet is passed over. The issue
-        /// that lands them sets its flag to false, and from then on every such call is held against the script.
-        /// </summary>
-        private static readonly bool NrcdbProceduresToCome = false;
-        private static readonly bool NrcdbFunctionsToCome = true;
-
         private const string Credentials = "MIBENIXCredentials", Main = "NRCDB";
 
         // "EXEC dbo.X @a, @b;" and "dbo.F(@a, @b)" as written in the C# sources: the name, and the arguments up to the
@@ -76,9 +68,7 @@ namespace Enterprise.Tests
                         Routine routine;
                         if (!scripts[database].TryGetValue(name, out routine) || routine.IsProcedure != call.IsProcedure)
                         {
-                            bool to_come = database == Main && (call.IsProcedure ? NrcdbProceduresToCome : NrcdbFunctionsToCome);
-                            if (!to_come)
-                                faults.Add(site + "no such " + (call.IsProcedure ? "procedure" : "function"));
+                            faults.Add(site + "no such " + (call.IsProcedure ? "procedure" : "function"));
                             continue;
                         }
                         held++;
