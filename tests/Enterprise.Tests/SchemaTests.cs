@@ -10,7 +10,8 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// Job 6, as far as it can be checked here: the schema scripts in 002_MIBENIX/Database parse as T-SQL, and every
-    /// procedure and function that part 002 calls is created by the script of the database that the call goes to.
+    /// procedure, function and table type that part 002 calls or passes is created by the script of the database that
+    /// the call goes to.
     /// </summary>
     public class SchemaTests
     {
@@ -20,6 +21,8 @@ namespace Enterprise.Tests
         // end of the statement or the closing parenthesis.
         private static readonly Regex ExecCall = new Regex(@"\bEXEC(?:UTE)?\s+\[?dbo\]?\.\[?(?<name>\w+)\]?(?<args>[^;""\\]*)", RegexOptions.IgnoreCase);
         private static readonly Regex FunctionCall = new Regex(@"(?<![\w.\[])\[?dbo\]?\.\[?(?<name>\w+)\]?\s*\((?<args>[^()]*)\)", RegexOptions.IgnoreCase);
+        // The table type of a table-valued parameter: TypeName = "dbo.X"; kept among the routines as "TYPE X".
+        private static readonly Regex TableType = new Regex(@"\bTypeName\s*=\s*""\[?dbo\]?\.\[?(?<name>\w+)\]?""");
 
         private class Routine
         {
@@ -57,6 +60,9 @@ namespace Enterprise.Tests
                     string line = lines[i].Replace("\\t", " ");
                     if (line.TrimStart().StartsWith("//"))
                         continue;
+                    foreach (Match type in TableType.Matches(line))
+                        if (!scripts[database].ContainsKey("TYPE " + type.Groups["name"].Value))
+                            faults.Add(Path.GetFileName(file) + ":" + (i + 1) + " " + type.Groups["name"].Value + " in " + database + ".sql: no such table type");
                     var calls = ExecCall.Matches(line).Cast<Match>().Select(m => new { m, IsProcedure = true })
                         .Concat(FunctionCall.Matches(line).Cast<Match>().Select(m => new { m, IsProcedure = false }));
                     foreach (var call in calls)
@@ -103,7 +109,7 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// The procedures and functions that a script creates, by name (SQL Server compares names case-insensitively).
+        /// The procedures, functions and table types that a script creates, by name (SQL Server compares names case-insensitively).
         /// </summary>
         private static Dictionary<string, Routine> LoadRoutines(string database)
         {
@@ -114,6 +120,9 @@ namespace Enterprise.Tests
             var routines = new Dictionary<string, Routine>(StringComparer.OrdinalIgnoreCase);
             foreach (TSqlStatement statement in script.Batches.SelectMany(b => b.Statements))
             {
+                var type = statement as CreateTypeTableStatement;
+                if (type != null)
+                    routines["TYPE " + type.Name.BaseIdentifier.Value] = new Routine();
                 var procedure = statement as ProcedureStatementBody;
                 var function = statement as FunctionStatementBody;
                 if (procedure == null && function == null)

@@ -1736,10 +1736,10 @@ namespace MIBENIX.DB_Manager
                                             });
 
             SqlParameter[] parameters = {
-                new SqlParameter("@t2d", sqlDataRecords)
+                new SqlParameter("@t2d", sqlDataRecords) { SqlDbType = SqlDbType.Structured, TypeName = "dbo.IntArrayType" }
             };
 
-            return (DBClient.ExecuteNonQuery(query, parameters) > 0);
+            return (ExecuteNonQuery(query, parameters) > 0);
         }
         #endregion
 
@@ -1895,10 +1895,10 @@ namespace MIBENIX.DB_Manager
                                             });
 
             SqlParameter[] parameters = {
-                new SqlParameter("@s2d", sqlDataRecords)
+                new SqlParameter("@s2d", sqlDataRecords) { SqlDbType = SqlDbType.Structured, TypeName = "dbo.IntArrayType" }
             };
 
-            return (DBClient.ExecuteNonQuery(query, parameters) > 0);
+            return (ExecuteNonQuery(query, parameters) > 0);
         }
         #endregion
 

@@ -198,7 +198,7 @@ namespace MIBENIX.DB_Manager
 
         public static bool IsBatchSealed(int batch_id)
         {
-            string Qr = "SELECT ISNULL(is_sealed, false) as is_sealed FROM batches WHERE batch_id = @bid";
+            string Qr = "SELECT ISNULL(is_sealed, 0) as is_sealed FROM batches WHERE batch_id = @bid";
             return (GetField(Qr, new SqlParameter("@bid", batch_id)).GetString()).ToBool(false);
         }
         #endregion

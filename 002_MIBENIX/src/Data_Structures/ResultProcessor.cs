@@ -1479,9 +1479,11 @@ namespace MIBENIX.Data_Structures
                     bool is_elective_course_registration_enabled = batch.IsCourseEnrollmentManagementEnabled
                         && !(final_term < batch.CourseEnrollmentManagementEnabledFromTerm);
 
+                    // Concentration checks are gated on the enrollment-management start term, not
+                    // the concentration start term.
                     bool is_concentration_management_enabled = batch.IsConcentrationManagementEnabled
                         && batch.HasConcentrations()
-                        && !(final_term < batch.ConcentrationManagementEnabledFromTerm);
+                        && !(final_term < batch.CourseEnrollmentManagementEnabledFromTerm);
 
                     //we pull the data from database
                     int course_choice_management_from_term = batch.CourseEnrollmentManagementEnabledFromTerm;
@@ -1859,7 +1861,7 @@ namespace MIBENIX.Data_Structures
 
                     bool is_concentration_management_enabled = batch.IsConcentrationManagementEnabled
                         && batch.HasConcentrations()
-                        && !(final_term < batch.ConcentrationManagementEnabledFromTerm);
+                        && !(final_term < batch.CourseEnrollmentManagementEnabledFromTerm);
 
                     //we pull the data from database
                     int course_choice_management_from_term = batch.CourseEnrollmentManagementEnabledFromTerm;
@@ -2229,7 +2231,7 @@ namespace MIBENIX.Data_Structures
 
                     bool is_concentration_management_enabled = batch.IsConcentrationManagementEnabled
                         && batch.HasConcentrations()
-                        && !(final_term < batch.ConcentrationManagementEnabledFromTerm);
+                        && !(final_term < batch.CourseEnrollmentManagementEnabledFromTerm);
 
                     //we pull the data from database
                     int course_choice_management_from_term = batch.CourseEnrollmentManagementEnabledFromTerm;

@@ -103,6 +103,7 @@ namespace MIBENIX.Data_Structures
             this.StudentType = student.StudentType.ToString();
             this.Hall = student.Hall;
             this.Photo = student.Photo;
+            this.ActualStudentID = student.ActualStudentID;
         }
     }
 }

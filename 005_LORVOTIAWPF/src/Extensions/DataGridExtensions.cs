@@ -34,7 +34,7 @@ namespace LORVOTIA.WPF.Extensions
 				if (cell == null)
 				{
 					// now try to bring into view and retreive the cell
-					dataGrid.ScrollIntoView(rowContainer, dataGrid.Columns[column]);
+					dataGrid.ScrollIntoView(rowContainer.Item, dataGrid.Columns[column]);
 					cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
 				}
 				return cell;
