@@ -269,12 +269,16 @@ namespace MIBENIX.DB_Manager
         public static bool SetStudentCourseRemarks(int student_index, string course_id, string remarks)
         {
             // The history trigger on marks is disabled around the remarks update, so remark edits
-            // leave no history row. The trigger is re-enabled only if the procedure call does not
-            // abort the batch first. An abort would leave the trigger off for every later edit.
+            // leave no history row. All of it runs in one transaction: the disable locks marks
+            // until the commit, so other edits wait rather than go unrecorded, and XACT_ABORT rolls
+            // the disable back if the procedure call fails.
             string Procedure = @"
+SET XACT_ABORT ON;
+BEGIN TRANSACTION;
 DISABLE TRIGGER dbo.add_to_history_on_edit ON dbo.marks;
 EXEC dbo.SetStudentCourseRemarks @student_id, @course_id, @remarks;
-ENABLE TRIGGER dbo.add_to_history_on_edit ON dbo.marks;";
+ENABLE TRIGGER dbo.add_to_history_on_edit ON dbo.marks;
+COMMIT TRANSACTION;";
 
             SqlParameter[] Parameters = new SqlParameter[] { 
                 new SqlParameter("@student_id", student_index),

@@ -162,7 +162,7 @@ namespace MIBENIX.DB_Manager
                             break;
                     }
                 }
-                catch { }
+                catch (Exception ex) { UIMessengerService.PostState("Logger", "LogException", "On load exam committee member info", ex); }
                 reader.Close();
             }
             else
@@ -218,7 +218,7 @@ namespace MIBENIX.DB_Manager
                     member.BillingInfo.PaidOn = reader["paid_on"].GetString().ToDateTime();
                     #endregion
                 }
-                catch { }
+                catch (Exception ex) { UIMessengerService.PostState("Logger", "LogException", "On load exam committee member details", ex); }
                 reader.Close();
             }
             else

@@ -20,9 +20,10 @@ namespace MIBENIX.DB_Manager
         public static int SaveStudent(int roll, int batch_id, string first_name, string last_name, StudentType student_type,
                                       string hall, Sex sex, System.Drawing.Image photo, string actual_student_id = "")
         {
-            // The insert and the identity read share one transaction; @@ERROR only reflects the
-            // statement just before it.
-            const string q = @"BEGIN TRANSACTION                             
+            // The insert and the identity read share one transaction; XACT_ABORT rolls it back on
+            // any error.
+            const string q = @"SET XACT_ABORT ON;
+                             BEGIN TRANSACTION                             
                              EXEC dbo.SaveStudentInfo @roll, @batch_id, @first_name, @last_name, @student_type, @hall, @sex, @photo, null, @asid; 
                              SET @db_index = @@IDENTITY;
                              IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";
@@ -141,6 +142,7 @@ namespace MIBENIX.DB_Manager
             }
 
             string pq = @"
+SET XACT_ABORT ON;
 BEGIN TRANSACTION
 
 IF NOT EXISTS( SELECT id FROM students_personal_info WHERE id = @db_index)

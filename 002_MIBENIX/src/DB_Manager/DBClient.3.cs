@@ -433,6 +433,7 @@ IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION";
                 // @@IDENTITY is the last identity value generated in this session, so it can come
                 // from any insert the procedure makes.
                 string sql = @"
+SET XACT_ABORT ON;
 BEGIN TRANSACTION 
 EXEC dbo.AddCourseToCurriculum @batch_id, @course_id, @bsct, @course_teachers, @term, @credits, @credit_hours, @mark_distribution_schema;
 SET @db_index = @@IDENTITY;

@@ -34,7 +34,7 @@ namespace MIBENIX.DB_Manager
 
             try
             {
-                // Any failure, including a bad conversion, is swallowed by the catch below, so a
+                // Any failure, including a bad conversion, is logged by the catch below, and a
                 // partial load can leave some fields updated and others not.
                 var reader = ExecuteReader(query, parameters);
                 if (reader != null)
@@ -55,9 +55,9 @@ namespace MIBENIX.DB_Manager
                     reader.Close();
                 }
             }
-            catch 
+            catch (Exception exc)
             {
-                
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + query + System.Environment.NewLine + "Parameters: " + System.Environment.NewLine + parameters.List(), exc);
             }
         }
 
@@ -209,8 +209,9 @@ namespace MIBENIX.DB_Manager
                     reader.Close();
                 }
             }
-            catch 
+            catch (Exception exc)
             {
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + query + System.Environment.NewLine + "Parameters: " + System.Environment.NewLine + parameters.List(), exc);
             }
         }
 
@@ -235,7 +236,8 @@ namespace MIBENIX.DB_Manager
             // Clearing the elective flag also deletes the course's concentration links and student
             // enrollments in the same transaction, because those rows only make sense for
             // electives. Setting it to true deletes nothing.
-            const string query = "BEGIN TRANSACTION\r\n" +
+            const string query = "SET XACT_ABORT ON;\r\n" +
+                                 "BEGIN TRANSACTION\r\n" +
                                  "    UPDATE curriculum\r\n" +
                                  "        SET is_elective = @is_elective\r\n" +
                                  "    WHERE id = @ccid;\r\n" +
@@ -678,8 +680,9 @@ namespace MIBENIX.DB_Manager
                     reader.Close();
                 }
             }
-            catch 
+            catch (Exception exc)
             {
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + query, exc);
             }
 
             return list;

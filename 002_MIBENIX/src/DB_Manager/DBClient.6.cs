@@ -449,8 +449,9 @@ namespace MIBENIX.DB_Manager
                     Reader.Close();
                 }
             }
-            catch
+            catch (Exception exc)
             {
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + Qr + System.Environment.NewLine + "Parameters: " + System.Environment.NewLine + Params.List(), exc);
             }
 
             // Newest session first, then ascending roll within a session. Students pulled in from
@@ -884,7 +885,8 @@ namespace MIBENIX.DB_Manager
                     Reader.Close();
                 }
             }
-            catch {
+            catch (Exception exc) {
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + Qr, exc);
             }
         }
         #endregion        

@@ -82,8 +82,9 @@ namespace MIBENIX.DB_Manager
             }
 
 
-            // All deletes and adds go as one batch inside one transaction. The final @@ERROR check
-            // commits or rolls back the whole batch together.
+            // All deletes and adds go as one batch inside one transaction. XACT_ABORT rolls back
+            // the whole batch together when any statement fails.
+            query.AppendLine("SET XACT_ABORT ON;");
             query.AppendLine("BEGIN TRANSACTION");
 
             var parameters = new List<SqlParameter>();
@@ -132,8 +133,6 @@ namespace MIBENIX.DB_Manager
                 }
             }
 
-            // @@ERROR only reflects the statement just before it. Here that is the last EXEC, not
-            // every EXEC in the batch.
             query.AppendLine("IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION");
 
             // When both lists are empty, the batch only opens and closes a transaction. The
@@ -143,9 +142,9 @@ namespace MIBENIX.DB_Manager
 
         public static bool DeleteCourseInfo(Course course, bool force_delete = false)
         {
-            // A course with no degree is addressed as version 0, which matches how SaveCourseInfo
-            // stores it.
-            return DeleteCourseInfo(course.CourseID, (string.IsNullOrEmpty(course.Degree) ? 0 : course.Version), force_delete);           
+            // A course with no degree ("Any degree") is addressed as version 0, which matches how
+            // SaveCourseInfo stores it.
+            return DeleteCourseInfo(course.CourseID, (string.IsNullOrEmpty(course.Degree) || course.Degree == "Any degree" ? 0 : course.Version), force_delete);           
         }
          
         public static bool DeleteCourseInfo(string course_id, int version, bool force_delete = false)
@@ -173,6 +172,7 @@ namespace MIBENIX.DB_Manager
             var query   = new StringBuilder();
             
 
+            query.AppendLine("SET XACT_ABORT ON;");
             query.AppendLine("BEGIN TRANSACTION");
 
             var parameters = new List<SqlParameter>();
@@ -262,7 +262,7 @@ namespace MIBENIX.DB_Manager
                 reader.Close();
 
             }
-            catch { }
+            catch (Exception exc) { Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + query, exc); }
 
             return course_list;
         }
@@ -475,10 +475,10 @@ namespace MIBENIX.DB_Manager
         {
             // Replacing versions means deleting every version of the degree and then inserting the
             // new list, inside one transaction. The old versions are removed before the insert
-            // runs.
-            var query = "BEGIN TRANSACTION\r\n"
+            // runs; an empty list only removes them.
+            var query = "SET XACT_ABORT ON;\r\nBEGIN TRANSACTION\r\n"
                         + "DELETE from course_versions WHERE degree = @degree;\r\n"
-                        + "INSERT INTO course_versions (version, degree, session_from, session_to) VALUES ";
+                        + (versions.Count > 0 ? "INSERT INTO course_versions (version, degree, session_from, session_to) VALUES " : "");
 
             for (int i = 0; i < versions.Count; i++)
             {

@@ -60,7 +60,7 @@ namespace MIBENIX.DB_Manager
                 Query = "SELECT * FROM batches_group_types WHERE batch_id = @batch_id";
             }
 
-            // Any failure while reading is swallowed, so a database error returns the types read
+            // Any failure while reading is logged, and a database error returns the types read
             // so far, or an empty list, not an exception.
             try {
                 DBDataReader Reader = ExecuteReader(Query, new SqlParameter("@batch_id", batch.BatchID));
@@ -82,7 +82,7 @@ namespace MIBENIX.DB_Manager
                     }
                     Reader.Close();
                 }
-            } catch { }
+            } catch (Exception exc) { Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + Query, exc); }
             
            
             return types;
@@ -116,7 +116,7 @@ namespace MIBENIX.DB_Manager
                     Reader.Close();
 
                 }
-            } catch { }
+            } catch (Exception exc) { Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + Query, exc); }
            
             return groups;
         }
