@@ -195,9 +195,8 @@ namespace MIBENIX.DB_Manager
             #region query execution
             if (DBClient.ExecuteNonQuery(q, parameters) > 0)
             {
-                // If the output parameter is DBNull or not numeric this yields 0, not a negative
-                // value, so 0 can also mean no index was read.
-                ret_val = op_return_value.Value.GetString().ToInt(0);
+                // If the output parameter is DBNull or not numeric this yields -1, the failure value.
+                ret_val = op_return_value.Value.GetString().ToInt(-1);
             }
             #endregion
 

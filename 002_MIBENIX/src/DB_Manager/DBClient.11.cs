@@ -97,7 +97,7 @@ IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";
             var pc = new[] 
                         {
                             new SqlParameter("@id", history_id),
-                            new SqlParameter("@btype", backlog_type),
+                            new SqlParameter("@btype", string.IsNullOrEmpty(backlog_type) ? SqlString.Null : (SqlString)backlog_type),
                             new SqlParameter("@backlogged_with", backlogged_with),
                             new SqlParameter("@remarks", remarks)
                         };
@@ -316,11 +316,11 @@ IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";
         public static List<string> GetHashtagSuggestions(string keyword)
         {
             List<string> ret = new List<string>();
-            // The keyword is inserted into both patterns unescaped, so any regex metacharacters in
-            // it act as pattern syntax. The first pattern matches plain tags such as "#exam"; the
-            // second matches bracketed tags that may contain spaces, such as "#[final exam]".
-            var regex = @"\#\w*" + keyword + @"\w*";
-            var more_precise_regex = @"\#\[[^]\n]*" + keyword + "[^]\n]*]";
+            // The keyword is escaped into both patterns, so it matches literally, spaces included.
+            // The first pattern matches plain tags such as "#exam"; the second matches bracketed
+            // tags that may contain spaces, such as "#[final exam]".
+            var regex = @"\#\w*" + Regex.Escape(keyword ?? string.Empty) + @"\w*";
+            var more_precise_regex = @"\#\[[^]\n]*" + Regex.Escape(keyword ?? string.Empty) + "[^]\n]*]";
 
             try
             {
@@ -467,8 +467,9 @@ IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";
                                         // are not an image. Both cases fall into the catch and get
                                         // the default photo for the student's sex.
                                         using (MemoryStream memory_stream = new MemoryStream((byte[])reader["photo"]))
+                                        using (System.Drawing.Image image = System.Drawing.Image.FromStream(memory_stream))
                                         {
-                                            s.Photo = System.Drawing.Image.FromStream(memory_stream).ToImageSource();
+                                            s.Photo = image.ToImageSource();
                                         }
                                     }
                                     catch

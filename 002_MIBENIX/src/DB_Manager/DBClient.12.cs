@@ -299,7 +299,7 @@ namespace MIBENIX.DB_Manager
             int ret = -1;
             // The new row's identity is copied into the output parameter in the same batch, so the
             // caller gets the id without a second query.
-            string query = @"BEGIN TRANSACTION                             
+            string query = @"SET XACT_ABORT ON; BEGIN TRANSACTION                             
                              EXEC dbo.AddPreviousAcademicRecord @student_id,@certificate, @board, @pass_year, @result, @remarks;
                              SET @db_index = @@IDENTITY;
                              IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";
@@ -326,7 +326,7 @@ namespace MIBENIX.DB_Manager
         {
             bool ret = false;
             int record_id = -1;
-            string query = @"BEGIN TRANSACTION                             
+            string query = @"SET XACT_ABORT ON; BEGIN TRANSACTION                             
                              EXEC dbo.AddPreviousAcademicRecord @student_id,@certificate, @board, @pass_year, @result, @remarks;
                              SET @db_index = @@IDENTITY;
                              IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION;";

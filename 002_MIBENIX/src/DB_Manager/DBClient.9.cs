@@ -454,8 +454,8 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION";
         {
             // When the student has no membership row, the subquery gives no row and the outer
             // query returns nothing, so the result comes from converting an empty field. If the
-            // student has more than one membership row, the subquery errors and the call fails.
-            string query = @"SELECT concentration_name FROM batches_concentrations WHERE concentration_id = (SELECT ISNULL(concentration_id, -1) FROM students_concentration_membership WHERE student_id = @sid)";
+            // student has more than one membership row, the first returned row's name is used.
+            string query = @"SELECT concentration_name FROM batches_concentrations WHERE concentration_id IN (SELECT ISNULL(concentration_id, -1) FROM students_concentration_membership WHERE student_id = @sid)";
             SqlParameter[] parameters = new SqlParameter[]{
                     new SqlParameter("@sid", student_index)
                 };
@@ -469,9 +469,9 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION";
         {
             BatchConcentration bc = null;
             // Without ISNULL, a student with no membership compares against NULL, matches nothing
-            // and leaves bc null. More than one membership row makes the scalar subquery fail, and
-            // the empty catch below also turns that into null.
-            string query = @"SELECT * FROM batches_concentrations WHERE concentration_id = (SELECT concentration_id FROM students_concentration_membership WHERE student_id = @sid)";
+            // and leaves bc null. With more than one membership row, the first returned
+            // concentration is read.
+            string query = @"SELECT * FROM batches_concentrations WHERE concentration_id IN (SELECT concentration_id FROM students_concentration_membership WHERE student_id = @sid)";
             SqlParameter[] parameters = new SqlParameter[]{
                     new SqlParameter("@sid", student_index)
                 };

@@ -157,17 +157,22 @@ on s.item = sce.student_id;
             return GetTable(query_str, args);
         }
 
+        /// <summary>
+        /// Returns one row per requested curriculum course; courses with no enrollment row for the
+        /// student come back as enrolled (1). Each row also carries the student's concentration in
+        /// the batch, -1 when there is none.
+        /// </summary>
         public static DataTable GetStudentEnrollmentsInTheseCourses(int student_index, int current_batch_id, List<int> course_indices)
         {
             string query_str = @"
 DECLARE @concentration_id INT = 1;
 
-SET @concentration_id = (SELECT concentrat
-SELECT s.item as student_id, ISNULL(sce.is_enrolled, 1) as is_enrolled FROM 
-(SELECT item FROM @students) s
+SET @concentration_id = ISNULL((SELECT TOP(1) concentration_id FROM students_concentration_membership WHERE student_id = @sid AND concentration_id IN (SELECT concentration_id FROM batches_concentrations WHERE batch_id = @batch_id)), -1);
+SELECT c.item as curriculum_course_id, ISNULL(sce.is_enrolled, 1) as is_enrolled, @concentration_id as concentration_id FROM 
+(SELECT item FROM @courses) c
 LEFT JOIN
-(SELECT is_enrolled, student_id FROM students_course_enrollments WHERE curriculum_course_id = @ccid and student_id IN (SELECT item FROM @students)) sce
-on s.item = sce.student_id;
+(SELECT is_enrolled, curriculum_course_id FROM students_course_enrollments WHERE student_id = @sid and curriculum_course_id IN (SELECT item FROM @courses)) sce
+on c.item = sce.curriculum_course_id;
 ";
             SqlMetaData meta = new SqlMetaData("item", SqlDbType.Int);
             var courses = course_indices.Select(i =>

@@ -181,8 +181,8 @@ namespace MIBENIX.DB_Manager
 				// A NULL photo, an empty result or bytes that are not an image all throw here,
 				// which sends control to the default-photo fallback.
 				using(MemoryStream ms = new MemoryStream((byte[]) GetField(query, p)))
+				using(Image img = Image.FromStream(ms))
 				{
-					Image img = Image.FromStream(ms);
 					retImgSrc = (BitmapImage)img.ToImageSource();
 				}
 				
@@ -481,8 +481,9 @@ namespace MIBENIX.DB_Manager
                         try
                         {
                             using (MemoryStream ms = new MemoryStream((byte[])reader["photo"]))
+                            using (Image img = Image.FromStream(ms))
                             {
-                                std.Photo = Image.FromStream(ms).ToImageSource();
+                                std.Photo = img.ToImageSource();
                             }
                         }
                         catch
@@ -630,7 +631,7 @@ namespace MIBENIX.DB_Manager
 		public static string[] GetAllStudentNames()
 		{
 			string query =
-                "SELECT first_name + last_name as name FROM Students";
+                "SELECT ISNULL(ISNULL(first_name, '') + ' ' + ISNULL(last_name,''), '') as name FROM Students";
 			
 			return GetColumnAsStringList(query, "name").ToArray();
 		}

@@ -76,8 +76,9 @@ namespace MIBENIX.DB_Manager
                         // A NULL photo makes the byte[] cast throw, and so does bytes that are not
                         // an image. Both end in the silhouette rather than skipping the teacher.
                         using (MemoryStream ms = new MemoryStream((byte[])reader["photo"]))
+                        using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                         {
-                            teacher.Photo = System.Drawing.Image.FromStream(ms).ToImageSource();
+                            teacher.Photo = image_from_stream.ToImageSource();
                         }
                     }
                     catch
@@ -111,8 +112,9 @@ namespace MIBENIX.DB_Manager
                 try
                 {
                     using (MemoryStream ms = new MemoryStream((byte[])o))
+                    using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                     {
-                        retVal = System.Drawing.Image.FromStream(ms).ToImageSource();
+                        retVal = image_from_stream.ToImageSource();
                     }
                 }
                 catch { }
@@ -133,8 +135,8 @@ namespace MIBENIX.DB_Manager
             try
             {
                 using (MemoryStream ms = new MemoryStream((byte[])GetField(query, parameter)))
+                using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                 {
-                    System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms);
                     // The cast to BitmapImage throws if ToImageSource returns another ImageSource
                     // type. That throw, like a null or non-image photo column, falls into the
                     // catch and ends in the default picture.
@@ -429,8 +431,9 @@ namespace MIBENIX.DB_Manager
                     try
                     {
                         using (MemoryStream ms = new MemoryStream((byte[])reader["photo"]))
+                        using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                         {
-                            teacher.Photo = System.Drawing.Image.FromStream(ms).ToImageSource();
+                            teacher.Photo = image_from_stream.ToImageSource();
                         }
                     }
                     catch
@@ -543,8 +546,9 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION
                     try
                     {
                         using (MemoryStream ms = new MemoryStream((byte[])reader["photo"]))
+                        using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                         {
-                            teacher.Photo = System.Drawing.Image.FromStream(ms).ToImageSource();
+                            teacher.Photo = image_from_stream.ToImageSource();
                         }
                     }
                     catch
@@ -607,8 +611,8 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION
             try
             {
                 using (MemoryStream ms = new MemoryStream((byte[])GetField(query, parameter)))
+                using (System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms))
                 {
-                    System.Drawing.Image image_from_stream = System.Drawing.Image.FromStream(ms);
                     retVal = (BitmapImage)image_from_stream.ToImageSource();
                 }
             }
