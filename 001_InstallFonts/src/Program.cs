@@ -30,16 +30,17 @@ namespace InstallFonts
                     FileName = "FontReg.exe",
                     Verb = "runas",
                     Arguments = "/copy",
-                    UseShellExecute = false,
+                    UseShellExecute = true,
                     WindowStyle = ProcessWindowStyle.Hidden
                 };
-                // Any exception thrown while starting the utility is reported as a failed
-                // installation.
+                // Any exception thrown while starting the utility, or a non-zero exit code, is
+                // reported as a failed installation.
                 try
                 {
-                    // The success message follows as soon as the process starts. Its exit code is
-                    // never checked.
-                    Process.Start(info);
+                    Process fontReg = Process.Start(info);
+                    fontReg.WaitForExit();
+                    if (fontReg.ExitCode != 0)
+                        throw new Exception("FontReg.exe exited with code " + fontReg.ExitCode + ".");
                     Console.WriteLine("Fonts successfully installed. Press any key to quit...");
                 }
                 catch

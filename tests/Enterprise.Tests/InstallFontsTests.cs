@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -37,25 +36,41 @@ namespace Enterprise.Tests
             return path;
         }
 
-        [Fact]
-        public void InstallsTheFontsOfItsFolderThroughFontReg()
+        // A folder holding InstallFonts, the FontReg stand-in and one font file.
+        static string FolderWithAFont()
         {
-            string app = NewFolder(), home = NewFolder();
+            string app = NewFolder();
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             File.Copy(Path.Combine(bin, "InstallFonts.exe"), Path.Combine(app, "InstallFonts.exe"));
             File.Copy(Path.Combine(bin, "FontReg.exe"), Path.Combine(app, "FontReg.exe"));
             Process.Start("chmod", "+x \"" + Path.Combine(app, "FontReg.exe") + "\"").WaitForExit();
             File.WriteAllText(Path.Combine(app, "Sample.ttf"), "font data");
+            return app;
+        }
 
-            string output = Run(app, home);
+        [Fact]
+        public void InstallsTheFontsOfItsFolderThroughFontReg()
+        {
+            string home = NewFolder();
+
+            string output = Run(FolderWithAFont(), home);
 
             Assert.Contains("FontReg.exe found.", output);
             Assert.Contains("Fonts successfully installed.", output);
-            // FontReg runs on after InstallFonts exits.
-            string installed = Path.Combine(home, ".fonts", "Sample.ttf");
-            for (int i = 0; i < 300 && !File.Exists(installed); i++)
-                Thread.Sleep(100);
-            Assert.Equal("font data", File.ReadAllText(installed));
+            // InstallFonts waits for FontReg before it reports.
+            Assert.Equal("font data", File.ReadAllText(Path.Combine(home, ".fonts", "Sample.ttf")));
+        }
+
+        [Fact]
+        public void ReportsAFailureWhenFontRegFails()
+        {
+            // A home that is a file leaves FontReg no fonts folder to copy into, so it exits with an error.
+            string home = Path.GetTempFileName();
+
+            string output = Run(FolderWithAFont(), home);
+
+            Assert.Contains("Font installation failed.", output);
+            Assert.DoesNotContain("Fonts successfully installed.", output);
         }
 
         [Fact]
