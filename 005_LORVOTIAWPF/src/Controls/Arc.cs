@@ -65,7 +65,7 @@ namespace LORVOTIA.WPF.Controls
             "EndAngle",
             typeof(double),
             typeof(Arc),
-            new FrameworkPropertyMetadata((double)(Math.PI / 2),
+            new FrameworkPropertyMetadata((double)90,
                 FrameworkPropertyMetadataOptions.AffectsRender)
         );
 

@@ -73,18 +73,19 @@ namespace LORVOTIA.WPF.Controls
         /// </summary>
         /// <param name="dp">DependancyObject</param>
         /// <param name="value">Value of IsMovable</param>
-        public static void SetIsMovable(DependencyObject dp, String value)
+        public static void SetIsMovable(DependencyObject dp, bool value)
         {
             dp.SetValue(IsMovableProperty, value);
         }
 
         /// <summary>
-        /// Forwards the change to the controller instance whose IsMovable value changed.
+        /// Forwards the change to the controller instance whose IsMovable value changed. On any
+        /// other element the value is only stored.
         /// </summary>
         private static void OnIsMovableChanged(DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             WindowMovementController controller = sender as WindowMovementController;
-            controller.OnIsMovableChanged(e);
+            if (controller != null) controller.OnIsMovableChanged(e);
         }
 
         /// <summary>
@@ -194,25 +195,20 @@ namespace LORVOTIA.WPF.Controls
                 // Define where the mouse is located currently
                 var mouseLocation = System.Windows.Forms.Cursor.Position.TransformToWPFPoint(Window);
 
-                // Check if there is a VALIDE positional difference in the X axis from where we initially pressed the left mouse button.
-                // If so, starts dragging along the associated X axis defined by the difference.
-                if (Math.Abs(mouseLocation.X - MouseDownLocation.X) >= 3)
+                // Check if there is a VALIDE positional difference in either axis from where we initially pressed the left mouse button,
+                // or the drag has already started. If so, drags the window along both axes by the difference.
+                if (Window.IsMouseCaptured || Math.Abs(mouseLocation.X - MouseDownLocation.X) >= 3 || Math.Abs(mouseLocation.Y - MouseDownLocation.Y) >= 3)
                 {
-                    // Check if there is a VALIDE positional difference in the Y axis from where we initially pressed the left mouse button.
-                    // If so, starts dragging along the associated Y axis defined by the difference.
-                    if (Math.Abs(mouseLocation.Y - MouseDownLocation.Y) >= 3)
+                    // Check if we have not captured the window already.
+                    if (!Window.IsMouseCaptured)
                     {
-                        // Check if we have not captured the window already.
-                        if (!Window.IsMouseCaptured)
-                        {
-                            // Capture the window
-                            Window.CaptureMouse();
-                        }
-                        // Drag window along X axis with the calculated position.
-                        Window.Left = MouseDownWindowLocation.X + (mouseLocation.X - MouseDownLocation.X);
-                        // Drag window along Y axis with the calculated position.
-                        Window.Top = MouseDownWindowLocation.Y + (mouseLocation.Y - MouseDownLocation.Y);
+                        // Capture the window
+                        Window.CaptureMouse();
                     }
+                    // Drag window along X axis with the calculated position.
+                    Window.Left = MouseDownWindowLocation.X + (mouseLocation.X - MouseDownLocation.X);
+                    // Drag window along Y axis with the calculated position.
+                    Window.Top = MouseDownWindowLocation.Y + (mouseLocation.Y - MouseDownLocation.Y);
                 }
             }
         }

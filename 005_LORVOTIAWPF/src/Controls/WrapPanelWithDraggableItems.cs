@@ -138,8 +138,10 @@ namespace LORVOTIA.WPF.Controls
                         RealDragSource.CaptureMouse();
                         
                         // DoDragDrop blocks until the drop ends, and the Drop handler runs inside
-                        // this call.
+                        // this call. A drop outside any panel or a cancel runs no handler, so the
+                        // drag state is reset here.
                         DragDrop.DoDragDrop(DummyDragSource, new DataObject("UIElement", e.Source, true), DragDropEffects.All);
+                        ReleaseDragDrop();
                     }
                 }
             }

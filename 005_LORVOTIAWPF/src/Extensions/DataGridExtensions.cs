@@ -25,6 +25,8 @@ namespace LORVOTIA.WPF.Extensions
 			DataGridRow rowContainer = dataGrid.GetRow(row);
 			if (rowContainer != null)
 			{
+				// A row just realized may not have its template, which holds the cells presenter, yet.
+				rowContainer.ApplyTemplate();
 				DataGridCellsPresenter presenter = TreeHelper.FindChild<DataGridCellsPresenter>(rowContainer);
 
 				// try to get the cell but it may possibly be virtualized

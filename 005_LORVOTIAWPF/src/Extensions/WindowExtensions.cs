@@ -22,6 +22,8 @@ namespace LORVOTIA.WPF.Extensions
 				try
 				{
 					var LayoutRoot = (window.Content as Grid);
+					// The scale animations below drive a ScaleTransform of the content's own.
+					LayoutRoot.RenderTransform = new ScaleTransform();
 					window.Loaded += (o, e) =>
 					{
 						var sb = new Storyboard();
@@ -31,25 +33,22 @@ namespace LORVOTIA.WPF.Extensions
 						Timeline.SetDesiredFrameRate(sb, 60);
 
 						// Make animation for opacity changing
-						var doubleAnimation = new DoubleAnimation(1, TimeSpan.FromMilliseconds(animation_duration));
+						var doubleAnimation = new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(animation_duration));
 						Storyboard.SetTarget(doubleAnimation, LayoutRoot);
 						Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(Grid.OpacityProperty));
 						sb.Children.Add(doubleAnimation);
 
-						var doubleAnimation_ScaleX = new DoubleAnimation(1, TimeSpan.FromMilliseconds(animation_duration));
+						var doubleAnimation_ScaleX = new DoubleAnimation(0.75, 1, TimeSpan.FromMilliseconds(animation_duration));
 						Storyboard.SetTarget(doubleAnimation_ScaleX, LayoutRoot);
-						// This path needs the Grid's RenderTransform to be a ScaleTransform. With
-						// no From value, each animation runs from the current value to 1.
+						// Each animation runs from the closing value to 1.
 						Storyboard.SetTargetProperty(doubleAnimation_ScaleX, new PropertyPath("(UIElement.RenderTransform).(ScaleTransform.ScaleX)"));
 						sb.Children.Add(doubleAnimation_ScaleX);
 
-						var doubleAnimation_ScaleY = new DoubleAnimation(1, TimeSpan.FromMilliseconds(animation_duration));
+						var doubleAnimation_ScaleY = new DoubleAnimation(0.75, 1, TimeSpan.FromMilliseconds(animation_duration));
 						Storyboard.SetTarget(doubleAnimation_ScaleY, LayoutRoot);
 						Storyboard.SetTargetProperty(doubleAnimation_ScaleY, new PropertyPath("(UIElement.RenderTransform).(ScaleTransform.ScaleY)"));
 						sb.Children.Add(doubleAnimation_ScaleY);
 
-						// Compose starts from the current animated values instead of jumping to
-						// them.
 						sb.Begin(window, System.Windows.Media.Animation.HandoffBehavior.Compose);
 					};
 
