@@ -707,7 +707,12 @@ namespace LORVOTIA.IntelligentInput
             // Property callbacks that run before the template is applied find EditableTextBox null
             // and attach nothing. For that reason the handlers for non-default settings are
             // attached below.
+            TextBox previousTextBox = EditableTextBox;
             EditableTextBox = GetTemplateChild("PART_EditableTextBox") as TextBox;
+            // A new text box, from a template applied again, has none of the handlers yet.
+            if (EditableTextBox != previousTextBox)
+                foreach (string key in new List<string>(AttachedEventHandlers.Keys))
+                    AttachedEventHandlers[key] = false;
             if (EditableTextBox != null)
             {
                 // A value selected before the template existed is copied into the text box so that
