@@ -597,8 +597,8 @@ namespace LORVOTIA.Notification
 								}
 						
 							}
-							catch
-							{ }
+							catch (Exception exc)
+							{ Notifier.ShowErrorMessage(exc.Message, "Link failed."); }
 						});
 
 					}
@@ -742,8 +742,8 @@ namespace LORVOTIA.Notification
 								}
 						
 							}
-							catch
-							{ }
+							catch (Exception exc)
+							{ Notifier.ShowErrorMessage(exc.Message, "Link failed."); }
 						});
 
 					}
