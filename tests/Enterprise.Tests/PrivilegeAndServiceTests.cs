@@ -41,6 +41,7 @@ namespace Enterprise.Tests
             AssertChainsHold(UserPrivileges.Privileges);
             Assert.Equal("edit_course_examiners", UserPrivileges.Privileges["edit_course_examiners_details"].Dependency);
             Assert.Equal("view_term_transcript", UserPrivileges.Privileges["view_final_transcript"].Dependency);
+            Assert.Equal("view_external_teachers_list", UserPrivileges.Privileges["print_or_export_external_teachers_list"].Dependency);
         }
 
         [Fact]
@@ -50,7 +51,7 @@ namespace Enterprise.Tests
             Privilege marks = TeacherPrivileges.Privileges["enter_own_courses_marks"];
             Assert.Equal("Results", marks.PrivilegeGroup);
             Assert.Equal("Batches", TeacherPrivileges.Privileges[marks.Dependency].PrivilegeGroup);
-            Assert.Equal("view_teachers_list", TeacherPrivileges.Privileges["print_or_export_external_teachers_list"].Dependency);
+            Assert.Equal("view_external_teachers_list", TeacherPrivileges.Privileges["print_or_export_external_teachers_list"].Dependency);
         }
 
         [Fact]

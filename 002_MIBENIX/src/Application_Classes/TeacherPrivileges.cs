@@ -192,15 +192,13 @@ namespace MIBENIX.Application_Classes
                 Text = "Can view external teachers' list",
                 Description = "Having this privilege, the teachers can view external teachers' list"
             });
-            // This entry depends on view_teachers_list, not on view_external_teachers_list. The
-            // Dependency value is what decides the chain, whatever the key name suggests.
             Privileges.Add("print_or_export_external_teachers_list", new Privilege
             {
                 ID = "print_or_export_external_teachers_list",
                 PrivilegeGroup = "Teacher profile",
                 Text = "Can print or export external teachers' list",
                 Description = "Having this privilege, the teachers can print or export external teachers' list",
-                Dependency = "view_teachers_list",
+                Dependency = "view_external_teachers_list",
                 DependencyLevel = 1
             });
 

@@ -66,9 +66,7 @@ namespace MIBENIX.Application_Classes {
 			Privileges.Add("print_or_export_teachers_list", new Privilege() { ID = "print_or_export_teachers_list", PrivilegeGroup = "Teacher profile", Text = "Can print or export teachers' list", Description = "Having this privilege, the user can print or export teachers' list", Dependency = "view_teachers_list", DependencyLevel = 1 });
 
 			Privileges.Add("view_external_teachers_list", new Privilege() { ID = "view_external_teachers_list", PrivilegeGroup = "Teacher profile", Text = "Can view external teachers' list", Description = "Having this privilege, the user can view external teachers' list" });
-			// The dependency is view_teachers_list and not view_external_teachers_list, so
-			// exporting the external list requires the internal list privilege.
-			Privileges.Add("print_or_export_external_teachers_list", new Privilege() { ID = "print_or_export_external_teachers_list", PrivilegeGroup = "Teacher profile", Text = "Can print or export external teachers' list", Description = "Having this privilege, the user can print or export external teachers' list", Dependency = "view_teachers_list", DependencyLevel = 1 });
+			Privileges.Add("print_or_export_external_teachers_list", new Privilege() { ID = "print_or_export_external_teachers_list", PrivilegeGroup = "Teacher profile", Text = "Can print or export external teachers' list", Description = "Having this privilege, the user can print or export external teachers' list", Dependency = "view_external_teachers_list", DependencyLevel = 1 });
 
 			Privileges.Add("view_course_list", new Privilege() { ID = "view_course_list", PrivilegeGroup = "Courses", Text = "Can view course list", Description = "Having this privilege, the user can view course list" });
 			Privileges.Add("print_or_export_course_list", new Privilege() { ID = "print_or_export_course_list", PrivilegeGroup = "Courses", Text = "Can print or export course list", Description = "Having this privilege, the user can print or export course list", Dependency = "view_course_list", DependencyLevel = 1 });
