@@ -266,6 +266,7 @@ namespace MIBENIX.DB_Manager
                         }
                         catch (Exception ex)
                         {
+                            UIMessengerService.PostState("Logger", "LogException", "AuC | On query: " + query + Environment.NewLine + "Parameters: " + Environment.NewLine + sqlparameters.List(), ex);
                         }
                     }
                     ConnectionState = DB_Manager.ConnectionState.Connected;
@@ -317,7 +318,7 @@ namespace MIBENIX.DB_Manager
                                         values_query += "@datetime" + date_time_param_index;
                                         date_time_param_index++;
                                     }
-                                    else if (field_type == typeof(System.Drawing.Image))
+                                    else if (fv.Value is System.Drawing.Image)
                                     {
                                         cm.Parameters.Add("@image" + image_paramter_index, SqlDbType.Image);
                                         cm.Parameters["@image" + image_paramter_index].Value = ((System.Drawing.Image)fv.Value).GetBytes();
@@ -347,6 +348,7 @@ namespace MIBENIX.DB_Manager
                         }
                         catch (Exception ex)
                         {
+                            UIMessengerService.PostState("Logger", "LogException", "AuC | On query: " + query, ex);
                         }
                     }
                     ConnectionState = DB_Manager.ConnectionState.Connected;
@@ -490,6 +492,7 @@ namespace MIBENIX.DB_Manager
                         }
                         catch (Exception ex)
                         {
+                            UIMessengerService.PostState("Logger", "LogException", "AuC | On query: " + query + Environment.NewLine + "Parameters: " + Environment.NewLine + sqlparameters.List(), ex);
                         }
                     }
                     ConnectionState = DB_Manager.ConnectionState.Connected;
@@ -2096,9 +2099,9 @@ namespace MIBENIX.DB_Manager
 
         public static bool RestoreBackup(string backupfile, string media_password)
         {
-            KillAllExistingConnections(AuC.DatabaseName);
             try
             {
+                KillAllExistingConnections(AuC.DatabaseName);
                 string DatabaseName;
                 using(SqlConnection con=new SqlConnection(ConnectionString))
                 {
@@ -2163,11 +2166,12 @@ namespace MIBENIX.DB_Manager
                 string sql = "USE master " +
                 "DECLARE @dbname sysname " +
                 "SET @dbname = @database_name "+
-                "DECLARE @spid int " +
+                "DECLARE @spid int, @kill varchar(20) " +
                 "SELECT @spid = min(spid) from master.dbo.sysprocesses where dbid = db_id(@dbname) "+
                 "WHILE @spid IS NOT NULL " +
                 "BEGIN " +
-                "EXECUTE ('KILL ' + @spid) " +
+                "SET @kill = 'KILL ' + CONVERT(varchar(10), @spid) " +
+                "EXECUTE (@kill) " +
                 "SELECT @spid = min(spid) from master.dbo.sysprocesses where dbid = db_id(@dbname) AND spid > @spid " +
                 "END";
 

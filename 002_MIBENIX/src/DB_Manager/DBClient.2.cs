@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 
 using LORVOTIA.Notification;
@@ -38,12 +39,11 @@ namespace MIBENIX.DB_Manager
                         string lowerText = PatchCode.ToLower();
                         string prefix = "%execpatch%";
 
-                        // Split treats these as plain, case-sensitive substrings. An uppercase
-                        // "GO" anywhere in the text ends a batch, not only a GO on its own line.
-                        // "__GO__" is listed first, so at a given position it is matched whole
-                        // before the shorter "GO". For example, "A __GO__ B" gives "A " and " B"
-                        // rather than leaving underscore fragments.
-                        string[] delimiter = { "__GO__", "GO" };
+                        // A batch ends at "__GO__" anywhere in the text, or at a line that holds
+                        // only GO (in any case), as in sqlcmd. A "GO" inside a word such as
+                        // CATEGORY does not end a batch. For example, "A __GO__ B" gives "A " and
+                        // " B".
+                        string delimiter = @"__GO__|^\s*GO\s*$";
 
                         // The prefix test runs on the lowercased text, so "%EXECPATCH%",
                         // "%execpatch%" or any mix of cases is accepted. Only the prefix is cut
@@ -79,9 +79,9 @@ namespace MIBENIX.DB_Manager
                             PatchCode = PatchCode.ReplaceCaseInsensitive("forceerase", "DELETE");
                         }
 
-                        // Empty pieces are dropped here. After trimming, whitespace-only pieces
-                        // become empty strings, and the IsNullOrEmpty test below skips those.
-                        String[] queryList = PatchCode.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                        // After trimming, empty and whitespace-only pieces are empty strings, and
+                        // the IsNullOrEmpty test below skips those.
+                        String[] queryList = Regex.Split(PatchCode, delimiter, RegexOptions.IgnoreCase | RegexOptions.Multiline);
                         queryList = queryList.Select(s => s.Trim()).ToArray();
 
                         List<string> query_results = new List<string>();
@@ -159,10 +159,12 @@ namespace MIBENIX.DB_Manager
                     ConnectionState = ConnectionState.Connected;
                 }
             }
-            catch
+            catch (Exception exc)
             {
-                // Failing to open the connection lands here. The method then returns an empty
-                // string with no notification, the same result as a blocked DELETE script.
+                // Failing to open the connection lands here. It is logged, and the method returns
+                // an empty string with no notification, the same result as a blocked DELETE script.
+                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On query: " + PatchCode, exc);
+
                 ConnectionState = ConnectionState.Broken;
             }
 
@@ -170,10 +172,8 @@ namespace MIBENIX.DB_Manager
         }
 
         /// <summary>
-        /// Returns the affected row count. If the command itself fails, it returns
-        /// ErrorCodes.NonQueryExecutionFailureCode. If the connection cannot be opened, it returns
-        /// 0. Callers that only compare against the failure code therefore treat a connection
-        /// failure as success.
+        /// Returns the affected row count. If the command itself fails, or the connection cannot be
+        /// opened, it returns ErrorCodes.NonQueryExecutionFailureCode.
         /// </summary>
         public static int ExecuteNonQuery(string query, params SqlParameter[] sqlparameters)
         {
@@ -225,6 +225,7 @@ namespace MIBENIX.DB_Manager
                 string logText = "DBClient | On query: " + query + System.Environment.NewLine + "Parameters: " + System.Environment.NewLine + sqlparameters.List();
                 Application_Classes.UIMessengerService.PostState("Logger", "LogException", logText, exc);
 
+                status = ErrorCodes.NonQueryExecutionFailureCode;
                 ConnectionState = ConnectionState.Broken;
             }
 
@@ -281,9 +282,9 @@ namespace MIBENIX.DB_Manager
                                     // and the method returns false with nothing inserted.
                                     Type current_type = entry.Value.GetType();
 
-                                    // The type is compared exactly, not with "is". Only values
-                                    // whose runtime type is exactly one of these types take the
-                                    // matching branch.
+                                    // String and DateTime are compared exactly. An image is tested
+                                    // with "is", as Image is abstract and a value is a Bitmap or
+                                    // Metafile.
                                     if (current_type == typeof(string))
                                     {
                                         cmd.Parameters.AddWithValue("@value" + value_index, entry.Value.ToString());
@@ -302,7 +303,7 @@ namespace MIBENIX.DB_Manager
 
                                         datetime_index++;
                                     }
-                                    else if (current_type == typeof(Image))
+                                    else if (entry.Value is Image)
                                     {
                                         cmd.Parameters.Add("@image" + image_index, SqlDbType.Image);
                                         cmd.Parameters["@image" + image_index].Value = ((Image)entry.Value).GetBytes();
@@ -1057,8 +1058,8 @@ namespace MIBENIX.DB_Manager
         {
             string query = "EXEC dbo.MasterReset 'MASTER_RESET_KEY_PLACEHOLDER'";
 
-            // Success is judged only by inequality with the failure code. A return of 0 from a
-            // connection failure also counts as true.
+            // Success is judged only by inequality with the failure code, which ExecuteNonQuery
+            // also returns when the connection cannot be opened.
             return ExecuteNonQuery(query) != ErrorCodes.NonQueryExecutionFailureCode;
         }
 
@@ -1160,13 +1161,13 @@ namespace MIBENIX.DB_Manager
                             // released only when the connection is disposed.
                             r.Close();
                         }
-                        catch
+                        catch (Exception exc)
                         {
-
+                            Application_Classes.UIMessengerService.PostState("Logger", "LogException", "DBClient | On load varsity info", exc);
                         }
                     }
 
-                    // Errors while reading are swallowed above without logging, so the state still
+                    // Errors while reading are logged above, and the state still
                     // becomes Connected. Only a failure to open or to create the command marks it
                     // as Broken.
                     ConnectionState = ConnectionState.Connected;

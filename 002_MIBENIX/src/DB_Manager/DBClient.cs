@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MIBENIX.Application_Classes;
 using MIBENIX.Data_Structures;
 using LORVOTIA.Extensions;
@@ -225,12 +226,12 @@ namespace MIBENIX.DB_Manager
         {
             string connectionString = ConnectionString;
 
-            // Connections to the database must be dropped before the restore. A database with
-            // ReplaceDatabase set can't be restored while other sessions use it.
-            KillAllExistingConnections(DatabaseName);
-
             try
             {
+                // Connections to the database must be dropped before the restore. A database with
+                // ReplaceDatabase set can't be restored while other sessions use it.
+                KillAllExistingConnections(DatabaseName);
+
                 string databaseName;
                 using (var connection = new SqlConnection(connectionString))
                 {
@@ -321,10 +322,11 @@ namespace MIBENIX.DB_Manager
                 // The loop walks the spids in ascending order. Each pass takes the smallest spid
                 // above the last one killed, so each session is visited once.
                 string procQuery =
-                    "USE master DECLARE @dbname sysname SET @dbname = @database_name DECLARE @spid int" +
+                    "USE master DECLARE @dbname sysname SET @dbname = @database_name DECLARE @spid int, @kill varchar(20)" +
                     " SELECT @spid = min(spid) from master.dbo.sysprocesses where dbid = db_id(@dbname) WHILE @spid IS NOT NULL" +
                     " BEGIN" +
-                    " EXECUTE ('KILL ' + @spid)" +
+                    " SET @kill = 'KILL ' + CONVERT(varchar(10), @spid)" +
+                    " EXECUTE (@kill)" +
                     " SELECT @spid = min(spid) from master.dbo.sysprocesses where dbid = db_id(@dbname) AND spid > @spid" +
                     " END";
                 using (SqlCommand com = new SqlCommand(procQuery, Con))
@@ -820,7 +822,7 @@ namespace MIBENIX.DB_Manager
                                 }
 
                                 //Split query into multiple parts if there's any GO statement
-                                var sections = Query.Split(new[] { "__GO__", "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                                var sections = Regex.Split(Query, @"__GO__|^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
                                 sections = sections.Select(s => s.Trim()).ToArray();
                                 List<string> results = new List<string>();
 
@@ -941,7 +943,7 @@ namespace MIBENIX.DB_Manager
                                                     try
                                                     {
                                                         // Non-binary fields throw on the cast and land in
-                                                        // the catch below instead of being shown as text.
+                                                        // the catch below, which shows them as text.
                                                         var theImage = Image.FromStream(new MemoryStream((byte[])currentobj));
                                                         if (theImage != null)
                                                         {
@@ -954,7 +956,7 @@ namespace MIBENIX.DB_Manager
                                                     }
                                                     catch
                                                     {
-                                                        Notifier.Show("An error occurred. Couldn't show the result.", "Query result (Record: " + recordCount + ", Field: " + (colIndex + 1) + ")");
+                                                        Notifier.Show(currentobj.ToString(), "Query result (Record: " + recordCount + ", Field: " + (colIndex + 1) + ")");
                                                     }
                                                 }
                                             }
