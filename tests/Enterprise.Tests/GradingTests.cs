@@ -200,9 +200,11 @@ namespace Enterprise.Tests
                 RoundingService.MarksRoundingMode = RoundingService.Modes.Optimistic;
                 Assert.Equal(3, RoundingService.RoundMarks(2.1));
                 Assert.Equal(3.15, RoundingService.RoundMarks(3.141, 2));
+                Assert.Equal(-1.1, RoundingService.RoundMarks(-1.11, 1));
                 RoundingService.MarksRoundingMode = RoundingService.Modes.Strict;
                 Assert.Equal(2, RoundingService.RoundMarks(2.9));
                 Assert.Equal(3.14, RoundingService.RoundMarks(3.149, 2));
+                Assert.Equal(-1.2, RoundingService.RoundMarks(-1.11, 1));
 
                 Assert.Equal("F", ResultProcessingTests.FourPointScale().GetGradeLetter(39.6));
             }

@@ -379,8 +379,7 @@ namespace MIBENIX.Data_Structures
       _AddFootnoteForMarkedRepeatedCourses = GetSettings("AddFootnoteForMarkedRepeatedCourses").ToBool(false);
       _SuppressAddingFootnoteForNoRepeats = GetSettings("SuppressAddingFootnoteForNoRepeats").ToBool(false);
       _FootnoteForMarkedRepeatedCourses = GetSettings("FootnoteForMarkedRepeatedCourses").GetString().Trim();
-      // Kept exactly as GetSettings returns it, without GetString or Trim.
-      _TableCompactness = GetSettings("TablesCompactness");
+      _TableCompactness = GetSettings("TablesCompactness").GetString("Normal").Trim();
       //
       _TermsPerPage = GetSettings("TermsPerPage").ToInt(_Batch.TermsPerYear);
       _ShowUniqueTranscriptID = GetSettings("ShowUniqueTranscriptID").ToBool(false);

@@ -313,8 +313,8 @@ namespace MIBENIX.Data_Structures
             string StudentIdsJoinedString = string.Join(",", studentIds);
 
             string SettingsKey = "ExcludedStudentsFromMeritCalculation";
-            SaveSettings(SettingsKey, StudentIdsJoinedString);
-            ExcludedStudents = students;
+            if (SaveSettings(SettingsKey, StudentIdsJoinedString))
+                ExcludedStudents = students;
         }
 
         /// <summary>
@@ -358,8 +358,8 @@ namespace MIBENIX.Data_Structures
             string StudentIdsJoinedString = string.Join(",", studentIds);
 
             string SettingsKey = "MeritPositionCalculationExclusionExceptionList";
-            SaveSettings(SettingsKey, StudentIdsJoinedString);
-            ExemptedStudents = students;
+            if (SaveSettings(SettingsKey, StudentIdsJoinedString))
+                ExemptedStudents = students;
         }
         
         /// <summary>

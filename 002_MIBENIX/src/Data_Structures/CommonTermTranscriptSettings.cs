@@ -100,7 +100,7 @@ namespace MIBENIX.Data_Structures
       _ExcludeIncompletedCourses = MIBENIX.DB_Manager.ReportSettingsManager.GetSettings("TermTranscript", "ReportOptions", "ExcludeIncompletedCourses").ToBool(true);
       _ShowFailedCoursesAsIncomplete = MIBENIX.DB_Manager.ReportSettingsManager.GetSettings("TermTranscript", "ReportOptions", "ShowFailedCoursesAsIncomplete").ToBool(false);
       _ShowGradingScheme = MIBENIX.DB_Manager.ReportSettingsManager.GetSettings("TermTranscript", "ReportOptions", "ShowGradingScheme").ToBool(true);
-      _ShowCreditsCompletedPercentage = MIBENIX.DB_Manager.ReportSettingsManager.GetSettings("TermTranscript", "ReportOptions", "ShowCreditsCompletedPercentage").ToBool(false);
+      _ShowCreditsCompletedPercentage = MIBENIX.DB_Manager.ReportSettingsManager.GetSettings("TermTranscript", "ReportOptions", "ShowCreditsCompletedPercentage").ToBool(true);
     }
     //
     //

@@ -241,7 +241,7 @@ namespace MIBENIX.Data_Structures
         {
             get
             {
-               return (_EventEndDate == null || _EventEndDate == null);
+               return (_EventDate == null || _EventEndDate == null);
             }
         }
 
@@ -249,7 +249,7 @@ namespace MIBENIX.Data_Structures
         {
             get
             {
-                return (_EventEndDate != null && _EventEndDate != null);
+                return (_EventDate != null && _EventEndDate != null);
             }
         }
 

@@ -142,21 +142,19 @@ namespace MIBENIX.Data_Structures
                             myCommand.Parameters.Add("@d_stf", System.Data.SqlDbType.VarChar);
                             myCommand.Parameters["@d_stf"].Value = ShortTitleFormat;
 
-                            myCommand.Parameters.Add("@d_id", System.Data.SqlDbType.Int);
-                            // DepartmentID is a string sent as Int, so an empty or non-numeric ID
-                            // fails at execution and the save is logged as failed.
+                            myCommand.Parameters.Add("@d_id", System.Data.SqlDbType.VarChar);
                             myCommand.Parameters["@d_id"].Value = DepartmentID;
 
                             myCommand.Parameters.Add("@f_name", System.Data.SqlDbType.VarChar);
                             myCommand.Parameters["@f_name"].Value = FacultyName;
 
-                            myCommand.Parameters.Add("@f_id", System.Data.SqlDbType.Int);
+                            myCommand.Parameters.Add("@f_id", System.Data.SqlDbType.VarChar);
                             myCommand.Parameters["@f_id"].Value = FacultyID;
 
                             myCommand.Parameters.Add("@d_head", System.Data.SqlDbType.Int);
-                            // Head can be null after a load that found no valid head, and then
-                            // this line throws and the save is only logged.
-                            myCommand.Parameters["@d_head"].Value = Head.DB_Index;
+                            // Head is null after a load that found no valid head; the
+                            // department is then saved with no head.
+                            myCommand.Parameters["@d_head"].Value = Head != null ? (object)Head.DB_Index : DBNull.Value;
 
                             saved = myCommand.ExecuteNonQuery() > 0;
                         }

@@ -49,14 +49,12 @@ namespace MIBENIX.Data_Structures {
                         break;
                     case ExamCommitteeMemberRoles.Member:
                         if (member.IsExternal) {
-                            // IsSame stops a member already in the list from being added twice;
-                            // that member's Rank has just been updated, so only its position
-                            // changes.
-                            if (!ExternalMembers.Exists(delegate(ExamCommitteeMember m) {
+                            // An entry that IsSame finds for this member is replaced, so the
+                            // list holds the new RefID and Rank once.
+                            ExternalMembers.RemoveAll(delegate(ExamCommitteeMember m) {
                                 return m.IsSame(member);
-                            })) {
-                                ExternalMembers.Add(member);
-                            }
+                            });
+                            ExternalMembers.Add(member);
                             // Re-sorting after every call keeps each list ordered by rank.
                             // List.Sort is not stable, so members with equal ranks may swap
                             // places.
@@ -64,11 +62,10 @@ namespace MIBENIX.Data_Structures {
                                 return m1.Rank.CompareTo(m2.Rank);
                             });
                         } else {
-                            if (!InternalMembers.Exists(delegate(ExamCommitteeMember m) {
+                            InternalMembers.RemoveAll(delegate(ExamCommitteeMember m) {
                                 return m.IsSame(member);
-                            })) {
-                                InternalMembers.Add(member);
-                            }
+                            });
+                            InternalMembers.Add(member);
                             InternalMembers.Sort(delegate(ExamCommitteeMember m1, ExamCommitteeMember m2) {
                                 return m1.Rank.CompareTo(m2.Rank);
                             });

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using MIBENIX.Application_Classes;
 
 namespace MIBENIX.Data_Structures
 {
@@ -272,13 +273,13 @@ namespace MIBENIX.Data_Structures
         public string ToXML()
         {
             string xml = string.Empty;
-            xml += "<grade_scale_schema title = \"" + SchemaName + "\">\r\n";
+            xml += "<grade_scale_schema title = \"" + SchemaName.MakeXmlSafe() + "\">\r\n";
             xml += "<grades>\r\n";
             for (int i = 0; i < Grades.Count; i++)
             {
                 xml += "<grade" + " from = \"" + Grades[i].RangeStart + "\"" + " to = \"" + Grades[i].RangeEnd + 
                     "\"" + " grade_point = \"" + Grades[i].GradePoint + "\"" + 
-                    " grade_letter = \"" + Grades[i].GradeLetter + "\"/>\r\n";
+                    " grade_letter = \"" + Grades[i].GradeLetter.MakeXmlSafe() + "\"/>\r\n";
             }
             xml += "</grades>\r\n";
             xml += "</grade_scale_schema>";

@@ -83,14 +83,15 @@ namespace MIBENIX.Data_Structures
                                 else
                                     exclude_min_credit_passed_students = false;
 
-                                // Any failure while fetching the list or results leaves position
-                                // at 0 and total_students at 0 by returning from the catch.
+                                // Any failure while fetching the list or results is logged and
+                                // leaves position at 0 and total_students at 0.
                                 List<Student> students_of_batch = DBClient.GetStudentListOfBatch(batch, exclude_passed_students, exclude_normal_students, exclude_readmitted_students, exclude_min_credit_passed_students, true, -1, false);
 
                                 dt = ResultProcessor.GetStudentsResultsAsDataTable2(batch, -1, -1, students_of_batch);
                             }
-                            catch
+                            catch (Exception exc)
                             {
+                                Application_Classes.UIMessengerService.PostState("Logger", "LogException", "On merit position calculation", exc);
                                 return;//some error occurred
                             }
                         }
@@ -181,13 +182,13 @@ namespace MIBENIX.Data_Structures
                                 //evaluate inclusion exception list...
                                 if (!student_is_included)
                                 {
-                                    // An exception restores a student only when concentration
-                                    // ranking is active and the student is in that concentration;
-                                    // in overall ranking the exception list has no effect.
+                                    // When exemption is on, an exception restores a student in
+                                    // overall ranking, and in concentration ranking only a student
+                                    // of that concentration.
                                     List<Student> exception_list = Settings.GetExclusionExceptionList();
-                                    if (exception_list != null)
+                                    if (Settings.ExemptManuallySelectedStudentsFromExclusionFromMeritCalculation && exception_list != null)
                                         if (exception_list.Exists(s => s.DB_Index == step_db_index))
-                                            if (concentration_found && concentration_students.Contains(step_db_index))
+                                            if (!concentration_found || concentration_students.Contains(step_db_index))
                                                 student_is_included = true;
                                 }
                             }
@@ -349,6 +350,10 @@ namespace MIBENIX.Data_Structures
                                     concentration_students = DBClient.GetConcentrationMemberIDs(std_concentration_id);
                                 }
                             }
+
+                            // As in Calculate, the total then counts the student's concentration only.
+                            if (settings.CountNumberOfStudentsConcentrationWise)
+                                total_students = dt.Rows.Cast<DataRow>().Count(r => concentration_students.Contains(r["db_index"].GetString().ToInt(0)));
                         }
 
                         for (int i = 0; i < dt.Rows.Count; i++)
@@ -381,9 +386,9 @@ namespace MIBENIX.Data_Structures
                                 if (!student_is_included)
                                 {
                                     List<Student> exception_list = settings.GetExclusionExceptionList();
-                                    if (exception_list != null)
+                                    if (settings.ExemptManuallySelectedStudentsFromExclusionFromMeritCalculation && exception_list != null)
                                         if (exception_list.Exists(s => s.DB_Index == step_db_index))
-                                            if (isconcentrationwisemeritenabled && concentration_students.Contains(step_db_index))
+                                            if (!isconcentrationwisemeritenabled || concentration_students.Contains(step_db_index))
                                                 student_is_included = true;
                                 }
                             }
@@ -476,6 +481,9 @@ namespace MIBENIX.Data_Structures
             // Throws if manual exclusion is on and the settings return a null list.
             if (exclude_manually_selected_students)
                 manually_excluded_student_indices = settings.GetManuallyExcludedStudentsList().Select(s => s.DB_Index).ToList();
+            List<int> exempted_student_indices = new List<int>();
+            if (settings.ExemptManuallySelectedStudentsFromExclusionFromMeritCalculation)
+                exempted_student_indices = settings.GetExclusionExceptionList().Select(s => s.DB_Index).ToList();
 
         
             // Each concentration keeps its own rank counter and last grade, so ranks restart at 1
@@ -518,10 +526,10 @@ namespace MIBENIX.Data_Structures
                     }
 
                     bool student_is_included = true;
-                    // Unlike the single-student methods, no exception list is applied here.
+                    // As in the single-student methods, an exempted student is kept despite credits or repeats.
                     if (exclude_manually_selected_students && manually_excluded_student_indices.Contains(step_student_index))
                         student_is_included = false;
-                    else if (exclude_incompletes && completed_credits[j] < min_credit_for_inclusion || exclude_repeaters && repeated_credits[j] > max_credit_allowance)
+                    else if ((exclude_incompletes && completed_credits[j] < min_credit_for_inclusion || exclude_repeaters && repeated_credits[j] > max_credit_allowance) && !exempted_student_indices.Contains(step_student_index))
                         student_is_included = false;
 
                     if (student_is_included)
@@ -563,7 +571,7 @@ namespace MIBENIX.Data_Structures
                     bool student_is_included = true;
                     if (exclude_manually_selected_students && manually_excluded_student_indices.Contains(step_student_index))
                         student_is_included = false;
-                    else if (exclude_incompletes && completed_credits[j] < min_credit_for_inclusion || exclude_repeaters && repeated_credits[j] > max_credit_allowance)
+                    else if ((exclude_incompletes && completed_credits[j] < min_credit_for_inclusion || exclude_repeaters && repeated_credits[j] > max_credit_allowance) && !exempted_student_indices.Contains(step_student_index))
                         student_is_included = false;
 
 

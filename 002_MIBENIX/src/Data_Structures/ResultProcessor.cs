@@ -517,7 +517,7 @@ namespace MIBENIX.Data_Structures
                 {
                     final_gl = gl;
                     final_gp = batch.GradeScaleSchema.GetGradePointFromGradeLetter(final_gl);
-                    is_completed = false;
+                    is_completed = true;
                 }
             }
 
@@ -1349,8 +1349,9 @@ namespace MIBENIX.Data_Structures
                             is_completed = false;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        UIMessengerService.PostState("Logger", "LogException", "Result Processing", ex);
                         remarks = RemarksTexts.ExamNotHeld;
                         is_completed = false;
                     }

@@ -137,13 +137,8 @@ namespace MIBENIX.Data_Structures
             // Works in decimal so a value such as 2.675 is scaled exactly and is not pushed across
             // a step by binary error.
             var tenToX = (decimal)Math.Pow( 10, decimals );
-            // For negative input the scale is made negative, so the ceiling applies to a positive
-            // product and the result moves away from zero: -1.11 at 1 decimal gives -1.2.
-            if (d < 0)
-            {
-                tenToX *= -1;
-            }
-            // Example: 3.141 at 2 decimals is 314.1, ceiling 315, divided by 100 gives 3.15.
+            // Example: 3.141 at 2 decimals is 314.1, ceiling 315, divided by 100 gives 3.15; -1.11
+            // at 1 decimal gives -1.1.
             return (double)(Math.Ceiling(((decimal)d) * tenToX) / tenToX);
         }
         /// <summary>
@@ -170,12 +165,7 @@ namespace MIBENIX.Data_Structures
                 decimals = 10;
             }
             var tenToX = (decimal) Math.Pow( 10, decimals );
-            // The negative scale makes the floor move toward zero for negative input: -1.19 at 1
-            // decimal gives -1.1. Positive 3.149 at 2 decimals gives 3.14.
-            if (d < 0)
-            {
-                tenToX *= -1;
-            }
+            // Example: 3.149 at 2 decimals gives 3.14; -1.11 at 1 decimal gives -1.2.
             return (double)(Math.Floor(((decimal)d) * tenToX) / tenToX);
         }
         /// <summary>
