@@ -305,7 +305,7 @@ namespace MIBENIX.DB_Manager
                                 foreach (System.Collections.DictionaryEntry fv in tuple.Fields)
                                 {
                                     fields_query += fv.Key.ToString();
-                                    Type field_type = fv.Value.GetType();
+                                    Type field_type = fv.Value == null ? typeof(DBNull) : fv.Value.GetType();
                                     if (field_type == typeof(string))
                                     {
                                         cm.Parameters.AddWithValue("@value" + field_counter, fv.Value.ToString());
@@ -327,7 +327,7 @@ namespace MIBENIX.DB_Manager
                                     }
                                     else
                                     {
-                                        cm.Parameters.AddWithValue("@value" + field_counter, fv.Value.ToString());
+                                        cm.Parameters.AddWithValue("@value" + field_counter, fv.Value == null ? (object)DBNull.Value : fv.Value.ToString());
                                         values_query += "@value" + field_counter;
                                     }
 

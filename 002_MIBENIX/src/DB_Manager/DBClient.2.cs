@@ -278,9 +278,8 @@ namespace MIBENIX.DB_Manager
                                 {
                                     keystring += entry.Key.ToString();
 
-                                    // A null value makes GetType throw. The inner catch logs it,
-                                    // and the method returns false with nothing inserted.
-                                    Type current_type = entry.Value.GetType();
+                                    // A null value takes the last branch and is written as NULL.
+                                    Type current_type = entry.Value == null ? typeof(DBNull) : entry.Value.GetType();
 
                                     // String and DateTime are compared exactly. An image is tested
                                     // with "is", as Image is abstract and a value is a Bitmap or
@@ -313,7 +312,7 @@ namespace MIBENIX.DB_Manager
                                     }
                                     else
                                     {
-                                        cmd.Parameters.AddWithValue("@value" + value_index, entry.Value.ToString());
+                                        cmd.Parameters.AddWithValue("@value" + value_index, entry.Value == null ? (object)DBNull.Value : entry.Value.ToString());
                                         fieldstring += "@value" + value_index;
 
                                         value_index++;
