@@ -24,8 +24,7 @@ namespace InstallFonts
             if (File.Exists(cd + "FontReg.exe"))
             {
                 Console.WriteLine("FontReg.exe found.");
-                ProcessStartInfo info;
-                info = new ProcessStartInfo
+                ProcessStartInfo info = new ProcessStartInfo
                 {
                     FileName = "FontReg.exe",
                     Verb = "runas",
