@@ -688,7 +688,7 @@ GO
 
 /* University and department ---------------------------------------------------------------------------------------- */
 
-/* DBClient.LoadVarsityInfo (DBClient.2.cs) */
+/* DBClient.LoadVarsityInfo (DBClient.QueryExecution.cs) */
 CREATE FUNCTION dbo.LoadVarsityInfo ()
 RETURNS TABLE
 AS
@@ -746,7 +746,7 @@ GO
 
 /* Students and their batches --------------------------------------------------------------------------------------- */
 
-/* DBClient.GetSessionList (DBClient.4.cs): 2012 gives '2012-13', as Batch.Session */
+/* DBClient.GetSessionList (DBClient.AssignedCoursesAndDegrees.cs): 2012 gives '2012-13', as Batch.Session */
 CREATE FUNCTION dbo.ToSession (@session_start int)
 RETURNS nvarchar(20)
 AS
