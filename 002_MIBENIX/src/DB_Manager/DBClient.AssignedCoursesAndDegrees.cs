@@ -74,19 +74,19 @@ namespace MIBENIX.DB_Manager
 
             // An output parameter needs an initial value here. The empty string is replaced by
             // whatever the SET produces.
-            var parameters = new SqlParameter("@mds", SqlDbType.Xml) { Direction = ParameterDirection.Output, Value = string.Empty };
-            var parameters1 = new[]
+            var mds_parameter = new SqlParameter("@mds", SqlDbType.Xml) { Direction = ParameterDirection.Output, Value = string.Empty };
+            var parameters = new[]
             {
                 new SqlParameter("@batch_id", ac.BatchID),
                 new SqlParameter("@course_id", ac.CourseID),
-                parameters
+                mds_parameter
             };
 
-            ExecuteNonQuery(query, parameters1);
+            ExecuteNonQuery(query, parameters);
 
             // A database NULL is turned into an empty string here and then skipped, so Load is
             // only given real XML.
-            var str = parameters.Value.GetString();
+            var str = mds_parameter.Value.GetString();
             if (!string.IsNullOrEmpty(str))
             {
                 ac.MarkDistributionSchema.Load(str);
@@ -98,25 +98,25 @@ namespace MIBENIX.DB_Manager
         /// </summary>
         public static MarkDistributionSchema LoadMarkDistributionSchema(int batch_id, string course_id)
         {
-            var value11 = new MarkDistributionSchema();
-            const string query11 = "SET @mds = (SELECT mark_distribution_schema FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id);";
+            var schema = new MarkDistributionSchema();
+            const string query = "SET @mds = (SELECT mark_distribution_schema FROM curriculum WHERE batch_id = @batch_id AND course_id = @course_id);";
 
-            var parameters11 = new SqlParameter("@mds", SqlDbType.Xml) { Direction = ParameterDirection.Output, Value = string.Empty };
-            var parameters112 = new[]
+            var mds_parameter = new SqlParameter("@mds", SqlDbType.Xml) { Direction = ParameterDirection.Output, Value = string.Empty };
+            var parameters = new[]
             {
                 new SqlParameter("@batch_id", batch_id),
                 new SqlParameter("@course_id", course_id),
-                parameters11
+                mds_parameter
             };
 
-            ExecuteNonQuery(query11, parameters112);
+            ExecuteNonQuery(query, parameters);
 
-            var str = parameters11.Value.GetString();
+            var str = mds_parameter.Value.GetString();
             if (!string.IsNullOrEmpty(str))
             {
-                value11.Load(str);
+                schema.Load(str);
             }
-            return value11;
+            return schema;
         }
 
         public static bool HasMarkDistributionSchemaDefined(AssignedCourse ac)
@@ -181,16 +181,16 @@ namespace MIBENIX.DB_Manager
                 {
                     while (reader.Read())
                     {
-                        var result = 0;
+                        var teacher_id = 0;
                         // Rows with a teacher_id that does not parse are skipped. is_external
                         // decides whether the id is looked up as an internal or an external
                         // teacher. Ids whose object reports IsValid as false are dropped.
-                        if (int.TryParse(reader["teacher_id"].ToString(), out result))
+                        if (int.TryParse(reader["teacher_id"].ToString(), out teacher_id))
                         {
                             var is_external = reader["is_external"].GetString().ToBool(false);
                             if (!is_external)
                             {
-                                var teacher = new Teacher(result);
+                                var teacher = new Teacher(teacher_id);
                                 if (teacher.IsValid)
                                 {
                                     ac.CourseTeachers.Add(teacher);
@@ -198,7 +198,7 @@ namespace MIBENIX.DB_Manager
                             }
                             else
                             {
-                                var external_teacher = new ExternalTeacher(result);
+                                var external_teacher = new ExternalTeacher(teacher_id);
                                 if (external_teacher.IsValid)
                                 {
                                     ac.CourseTeachers.Add(external_teacher);
