@@ -156,8 +156,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@mds", ac.MarkDistributionSchema.ToXML())
             };
 
-            var count = ExecuteNonQuery(query, parameters); 
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         /// <summary>
@@ -255,8 +254,7 @@ namespace MIBENIX.DB_Manager
             }; 
             // The count returned for this batch can include rows deleted by the extra statements,
             // so a result above zero does not show that the curriculum row itself exists.
-            var count = ExecuteNonQuery(query, parameters);
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         /// <summary>
@@ -275,8 +273,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@ccid", assigned_course_index),
                 new SqlParameter("@is_elective", is_elective)
             }; 
-            var count = ExecuteNonQuery(query, parameters);
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static List<Tuple<int, bool>> LoadCourseTeachers2(AssignedCourse ac)
@@ -366,8 +363,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@cts", ac.CourseTeachersToXML())
             };
 
-             var count = ExecuteNonQuery(query, parameters); 
-            return count > 0; 
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static bool HasCourseWithSameTitleinCurriculum(Batch batch, string course_title)
@@ -409,8 +405,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@new_course_id", new_course_id),
                 new SqlParameter("@batch_id", batch_id)
             };
-            var count = ExecuteNonQuery(query, parameters); 
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static bool GetIsCourseMarksFinalized(AssignedCourse ac)
@@ -439,8 +434,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@is_marks_finalized", is_marks_finalized)
             };
 
-            var count = ExecuteNonQuery(query, parameters);
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static List<string> GetSessionList(Degree degree, bool current_only = false, bool exclude_sealed = false)
@@ -616,8 +610,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@mbpy", degree.MayHaveMultipleBatchesPerYear)
             };
              
-            var count = ExecuteNonQuery(query, parameters); 
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
         
         public static bool UpdateDegreeInfo(string old_degree_name, string new_degree_name, string new_degree_identifier, string new_degree_level, string new_degree_type, string new_full_degree_title, string new_abbreviated_degree_title, int new_minimum_credits_required, string new_medium_of_instruction, bool new_allow_multiple_batches_per_year)
@@ -640,8 +633,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@mbpy", new_allow_multiple_batches_per_year)
             };
 
-            var count = ExecuteNonQuery(query, parameters);
-            return count > 0;
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static List<Degree> GetDegreeList()
@@ -736,8 +728,7 @@ namespace MIBENIX.DB_Manager
                 new SqlParameter("@dn", degree_name) 
             };
 
-             var count = ExecuteNonQuery(query, parameters); 
-            return count > 0; 
+            return ExecuteNonQuery(query, parameters) > 0;
         }
 
         public static bool DoesBatchExists(int batch_id)

@@ -824,7 +824,7 @@ namespace MIBENIX.DB_Manager
         {
             // Rows whose degree is NULL never satisfy != in SQL, so degree-less courses are not
             // counted as other degrees.
-            string Qr = Qr = "SELECT TOP 1 * FROM courses WHERE course_id = @cid AND degree != @degree";
+            string Qr = "SELECT TOP 1 * FROM courses WHERE course_id = @cid AND degree != @degree";
 
             SqlParameter[] Params = new SqlParameter[] {
                 new SqlParameter("@cid", course_id),

@@ -52,14 +52,10 @@ namespace MIBENIX.DB_Manager
                 op_return_value
             };
 
-            int returneds;
-            if ((returneds = DBClient.ExecuteNonQuery(q, parameters)) > 0)
+            if (DBClient.ExecuteNonQuery(q, parameters) > 0)
             {
-                int querry_new_db_index = -1;
-                string index = op_return_value.Value.ToString();
                 // Returns -1 if the output parameter is DBNull or not numeric.
-                querry_new_db_index = index.ToInt(-1);                                                //overwrites previously given value
-                return querry_new_db_index;
+                return op_return_value.Value.ToString().ToInt(-1);
             }
             return -1;
         }
@@ -168,8 +164,7 @@ IF @@ERROR=0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION";
                 new SqlParameter("@activities", activities)
             };
 
-            int i;
-            return (i = DBClient.ExecuteNonQuery(q, parameters))>0;
+            return DBClient.ExecuteNonQuery(q, parameters) > 0;
         }
 
         public static void LoadStudentInfo(Student student)

@@ -325,7 +325,6 @@ namespace MIBENIX.DB_Manager
         public static bool AddPreviousAcademicRecord(AcademicRecord record)
         {
             bool ret = false;
-            int record_id = -1;
             string query = @"SET XACT_ABORT ON; BEGIN TRANSACTION                             
                              EXEC dbo.AddPreviousAcademicRecord @student_id,@certificate, @board, @pass_year, @result, @remarks;
                              SET @db_index = @@IDENTITY;
@@ -344,8 +343,7 @@ namespace MIBENIX.DB_Manager
             // keeps its old id and the method returns false.
             if (ExecuteNonQuery(query, sql_parameters) > 0)
             {
-                record_id = db_index_P.Value.ToString().ToInt(-1);
-                record.RecordID = record_id;
+                record.RecordID = db_index_P.Value.ToString().ToInt(-1);
                 ret = true;
             }
             return ret;

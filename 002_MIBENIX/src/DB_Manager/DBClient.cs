@@ -31,8 +31,7 @@ namespace MIBENIX.DB_Manager
 
         public static string GetPrimaryDatabaseVersion()
         {
-            string version = SettingsManager.GetSettings("DB", "database_version");
-            return version;
+            return SettingsManager.GetSettings("DB", "database_version");
         }
 
         /// <summary>
