@@ -647,11 +647,11 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION
 
         #endregion ###### Stats ########
 
-        #region ################### Query mistakes ###################
+        #region ################### Chronicle ###################
 
         public static List<HistoryEvent> LoadEventsFromChronicle(string event_key, int limit = 1000)
         {
-            List<HistoryEvent> mistakes = new List<HistoryEvent>();
+            List<HistoryEvent> history_events = new List<HistoryEvent>();
             // This returns the newest events first, at most @limit of them. A limit of 0 returns
             // nothing.
             String query = @"SELECT TOP (@limit) * FROM chronicles WHERE event_key = @event_key ORDER BY event_datetime DESC;";
@@ -668,21 +668,21 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION
                     // list may therefore hold fewer entries than the table has.
                     try
                     {
-                        HistoryEvent mistake = new HistoryEvent();
-                        mistake.EventID = reader["id"].ToString().ToInt(0);
+                        HistoryEvent history_event = new HistoryEvent();
+                        history_event.EventID = reader["id"].ToString().ToInt(0);
                         // The key is taken from the argument rather than the row; the WHERE clause
                         // makes the two equal.
-                        mistake.EventKey = event_key;
-                        mistake.EventData = reader["event_data"].GetString();
-                        mistake.EventDescription = reader["description"].GetString();
-                        mistake.EventDateTime = reader["event_datetime"].GetString().ToDateTime();
-                        mistakes.Add(mistake);
+                        history_event.EventKey = event_key;
+                        history_event.EventData = reader["event_data"].GetString();
+                        history_event.EventDescription = reader["description"].GetString();
+                        history_event.EventDateTime = reader["event_datetime"].GetString().ToDateTime();
+                        history_events.Add(history_event);
                     }
                     catch { }
                 }
                 reader.Close();
             }
-            return mistakes;
+            return history_events;
         }
 
         public static bool AddEventToChronicle(string event_key, string event_data, string description)
@@ -731,7 +731,7 @@ IF @@ERROR = 0 COMMIT TRANSACTION ELSE ROLLBACK TRANSACTION
             return (!(ExecuteNonQuery(query, parameters) == ErrorCodes.NonQueryExecutionFailureCode));
         }
 
-        #endregion ############## Query mistakes ####################
+        #endregion ############## Chronicle ####################
         #endregion ***************** TEACHERS ******************
     }
 }
