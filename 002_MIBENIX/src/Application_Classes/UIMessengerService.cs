@@ -6,7 +6,7 @@ namespace MIBENIX.Application_Classes
 
         public delegate void UIMessengerEventHandler(object o, UIMessengerEventArgs e);
 
-		private static UIMessengerEventHandler et;
+		private static UIMessengerEventHandler _MessagePosted;
 
 		public static event UIMessengerEventHandler MessagePosted
 		{
@@ -15,29 +15,29 @@ namespace MIBENIX.Application_Classes
 			// list in between.
 			add
 			{	
-				UIMessengerEventHandler handler2;
-				UIMessengerEventHandler handler = et;
+				UIMessengerEventHandler original;
+				UIMessengerEventHandler handler = _MessagePosted;
 				do
 				{
-					handler2 = handler;
-					UIMessengerEventHandler a = (UIMessengerEventHandler) System.Delegate.Combine(handler2, value);
-					handler = System.Threading.Interlocked.CompareExchange<UIMessengerEventHandler>(ref et, a, handler2);
+					original = handler;
+					UIMessengerEventHandler combined = (UIMessengerEventHandler) System.Delegate.Combine(original, value);
+					handler = System.Threading.Interlocked.CompareExchange<UIMessengerEventHandler>(ref _MessagePosted, combined, original);
 				}
-				while (handler != handler2);
+				while (handler != original);
 			}
 			// Same lock-free retry as add; removing a handler that was never added leaves the list
 			// unchanged.
 			remove
 			{
-				UIMessengerEventHandler handler2;
-				UIMessengerEventHandler handler = et;
+				UIMessengerEventHandler original;
+				UIMessengerEventHandler handler = _MessagePosted;
 				do
 				{
-					handler2 = handler;
-					UIMessengerEventHandler a = (UIMessengerEventHandler) System.Delegate.Remove(handler2, value);
-					handler = System.Threading.Interlocked.CompareExchange<UIMessengerEventHandler>(ref et, a, handler2);
+					original = handler;
+					UIMessengerEventHandler remaining = (UIMessengerEventHandler) System.Delegate.Remove(original, value);
+					handler = System.Threading.Interlocked.CompareExchange<UIMessengerEventHandler>(ref _MessagePosted, remaining, original);
 				}
-				while (handler != handler2);
+				while (handler != original);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace MIBENIX.Application_Classes
         {
             // Copies the handler list to a local first so an unsubscribe on another thread cannot
             // null it between the check and the call.
-            UIMessengerEventHandler eventHandler = et;
+            UIMessengerEventHandler eventHandler = _MessagePosted;
             if (eventHandler != null)
             {
                 // The sender is always null; listeners must use Recipient and Subject to decide
