@@ -12,17 +12,17 @@ namespace MIBENIX.Application_Classes
     {
         public static string GetInfo()
         {
-            string str = string.Empty;
+            string info = string.Empty;
 
             try
             {
                 String hostname = Dns.GetHostName();
-                String ips = Dns.GetHostEntry(hostname).AddressList[0].ToString();
+                String ip = Dns.GetHostEntry(hostname).AddressList[0].ToString();
 
-                str = "Host name: " + hostname + ", IP: " + ips;
+                info = "Host name: " + hostname + ", IP: " + ip;
             }
             catch { }
-            return str;
+            return info;
         }
     }
 }
