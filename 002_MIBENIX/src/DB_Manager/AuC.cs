@@ -2101,12 +2101,12 @@ namespace MIBENIX.DB_Manager
         {
             try
             {
-                KillAllExistingConnections(AuC.DatabaseName);
-                string DatabaseName;
+                KillAllExistingConnections(DatabaseName);
+                string database_name;
                 using(SqlConnection con=new SqlConnection(ConnectionString))
                 {
                     con.Open();
-                    DatabaseName = con.Database.ToString();
+                    database_name = con.Database.ToString();
 
                     con.ChangeDatabase("master");
 
@@ -2115,7 +2115,7 @@ namespace MIBENIX.DB_Manager
                     Server sv = new Server(SvrConnection);
                     try
                     {
-                        sv.KillAllProcesses(DatabaseName);
+                        sv.KillAllProcesses(database_name);
                     }
                     catch
                     {
@@ -2131,7 +2131,7 @@ namespace MIBENIX.DB_Manager
                     rs.NoRecovery = false;
                     rs.ReplaceDatabase = true;
 
-                    rs.Database = DatabaseName;
+                    rs.Database = database_name;
                     if (!string.IsNullOrEmpty(media_password))
                         rs.SetPassword(media_password);
                    
@@ -2195,11 +2195,11 @@ namespace MIBENIX.DB_Manager
             string cn_string = ConnectionString;
             try
             {
-                string DatabaseName;
+                string database_name;
                 using (SqlConnection con = new SqlConnection(cn_string))
                 {
                     con.Open();
-                    DatabaseName = con.Database.ToString();
+                    database_name = con.Database.ToString();
 
                     con.ChangeDatabase("master");
 
@@ -2216,7 +2216,7 @@ namespace MIBENIX.DB_Manager
                     rs.NoRecovery = false;
                     rs.ReplaceDatabase = true;
 
-                    rs.Database = DatabaseName;
+                    rs.Database = database_name;
                     header_table = rs.ReadBackupHeader(sv);
                 }
             }
