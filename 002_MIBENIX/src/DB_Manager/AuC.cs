@@ -314,7 +314,7 @@ namespace MIBENIX.DB_Manager
                                     else if (field_type == typeof(DateTime))
                                     {
                                         cm.Parameters.Add("@datetime" + date_time_param_index, SqlDbType.DateTime);
-                                        cm.Parameters["@datetime" + date_time_param_index].Value =((DateTime)fv.Value);
+                                        cm.Parameters["@datetime" + date_time_param_index].Value = fv.Value;
                                         values_query += "@datetime" + date_time_param_index;
                                         date_time_param_index++;
                                     }
@@ -2062,7 +2062,7 @@ namespace MIBENIX.DB_Manager
             {
                 d.Create();
             }
-            SelectQuery query = new SelectQuery("Win32_Group", "Domain='" + Environment.UserDomainName.ToString() + "'");
+            SelectQuery query = new SelectQuery("Win32_Group", "Domain='" + Environment.UserDomainName + "'");
 
             try
             {
@@ -2106,7 +2106,7 @@ namespace MIBENIX.DB_Manager
                 using(SqlConnection con=new SqlConnection(ConnectionString))
                 {
                     con.Open();
-                    database_name = con.Database.ToString();
+                    database_name = con.Database;
 
                     con.ChangeDatabase("master");
 
@@ -2177,7 +2177,7 @@ namespace MIBENIX.DB_Manager
 
                 using (SqlCommand cm = new SqlCommand(sql,cn))
                 {
-                    cm.Parameters.AddWithValue("@database_name", (object)database_name ?? string.Empty);
+                    cm.Parameters.AddWithValue("@database_name", database_name ?? string.Empty);
                     try
                     {
                         cm.ExecuteNonQuery();
@@ -2199,7 +2199,7 @@ namespace MIBENIX.DB_Manager
                 using (SqlConnection con = new SqlConnection(cn_string))
                 {
                     con.Open();
-                    database_name = con.Database.ToString();
+                    database_name = con.Database;
 
                     con.ChangeDatabase("master");
 
