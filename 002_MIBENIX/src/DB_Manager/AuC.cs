@@ -2102,11 +2102,10 @@ namespace MIBENIX.DB_Manager
             try
             {
                 KillAllExistingConnections(DatabaseName);
-                string database_name;
                 using(SqlConnection con=new SqlConnection(ConnectionString))
                 {
                     con.Open();
-                    database_name = con.Database;
+                    string database_name = con.Database;
 
                     con.ChangeDatabase("master");
 
@@ -2195,11 +2194,10 @@ namespace MIBENIX.DB_Manager
             string cn_string = ConnectionString;
             try
             {
-                string database_name;
                 using (SqlConnection con = new SqlConnection(cn_string))
                 {
                     con.Open();
-                    database_name = con.Database;
+                    string database_name = con.Database;
 
                     con.ChangeDatabase("master");
 
