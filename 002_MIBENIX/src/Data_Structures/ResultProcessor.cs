@@ -55,7 +55,7 @@ namespace MIBENIX.Data_Structures
         /// <returns></returns>
         public static bool IsThirdExaminerNeeded(double ex1, double ex2, double final_exam_marks)
         {
-            bool flag = false;
+            bool is_needed = false;
 
             // "G" means strictly greater; any other setting value means greater-or-equal.
             if (ResultProcessingSettings.FinalExaminersMarksComparisonType == "G")
@@ -63,14 +63,14 @@ namespace MIBENIX.Data_Structures
                 // The threshold scales with the final exam's raw total and is compared against raw
                 // marks, not converted ones. With Marks 100 and a setting of 0.2 the threshold is
                 // 20. A gap of exactly 20 calls a third examiner only in the non-"G" branch.
-                flag = Math.Abs(ex1 - ex2) > (final_exam_marks * ResultProcessingSettings.MinimumDifferenceBetween1stAnd2ndExaminerToCall3rdExaminer);
+                is_needed = Math.Abs(ex1 - ex2) > (final_exam_marks * ResultProcessingSettings.MinimumDifferenceBetween1stAnd2ndExaminerToCall3rdExaminer);
             }
             else
             {
-                flag = Math.Abs(ex1 - ex2) >= (final_exam_marks * ResultProcessingSettings.MinimumDifferenceBetween1stAnd2ndExaminerToCall3rdExaminer);
+                is_needed = Math.Abs(ex1 - ex2) >= (final_exam_marks * ResultProcessingSettings.MinimumDifferenceBetween1stAnd2ndExaminerToCall3rdExaminer);
             }
 
-            return flag;
+            return is_needed;
         }
 
         /// <summary>
@@ -822,7 +822,7 @@ namespace MIBENIX.Data_Structures
                         result.StudentID = id;
 
                         string remarks = string.Empty;
-                        double temp_d = 0;
+                        double marks = 0;
                         bool attended = false;
                         int repeat_count = 0;
                         bool need_third_examiner = false;
@@ -849,7 +849,7 @@ namespace MIBENIX.Data_Structures
                         if (attended)
                         {
                             //marks NOT obtained
-                            if (!double.TryParse(tbl.Rows[i]["marks_obtained"].ToString(), out temp_d))
+                            if (!double.TryParse(tbl.Rows[i]["marks_obtained"].ToString(), out marks))
                             {
                                 remarks = RemarksTexts.NotEvaluated;
                                 result.AttendanceType = ExamAttendanceTypes.Regular;
@@ -865,8 +865,8 @@ namespace MIBENIX.Data_Structures
                                 string final_grade_letter = "";
 
                                 //we simply obtain the final score after applying repeat policy or improvement exam option
-                                ProcessResult(batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                    out temp_d, out final_grade_point, out final_grade_letter, out remarks);
+                                ProcessResult(batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                    out marks, out final_grade_point, out final_grade_letter, out remarks);
 
                                 // Policy remarks take precedence. The incomplete-evaluation note
                                 // shows only when ProcessResult left remarks empty.
@@ -878,7 +878,7 @@ namespace MIBENIX.Data_Structures
                                     }
                                 }
 
-                                result.MarksObtained = temp_d.ToString();
+                                result.MarksObtained = marks.ToString();
                                 result.GradePoint = RoundingService.FormatGPAsString(final_grade_point);
                                 result.GradeLetter = final_grade_letter;
                                 result.AttendanceType = attnd_type;
@@ -1026,7 +1026,7 @@ namespace MIBENIX.Data_Structures
                         result.Sex = sex;
 
                         string remarks = string.Empty;
-                        double temp_d = 0;
+                        double marks = 0;
                         int repeat_count = 0;
                         bool attended = false;
                         bool need_third_examiner = false;
@@ -1051,7 +1051,7 @@ namespace MIBENIX.Data_Structures
                         if (attended)
                         {
                             //marks NOT obtained
-                            if (!double.TryParse(tbl.Rows[i]["marks_obtained"].ToString(), out temp_d))
+                            if (!double.TryParse(tbl.Rows[i]["marks_obtained"].ToString(), out marks))
                             {
                                 remarks = RemarksTexts.NotEvaluated;
                                 result.AttendanceType = ExamAttendanceTypes.Regular;
@@ -1067,8 +1067,8 @@ namespace MIBENIX.Data_Structures
                                 string final_grade_letter = "";
 
                                 //we simply obtain the final score after applying repeat policy or improvement exam option
-                                ProcessResult(batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                    out temp_d, out final_grade_point, out final_grade_letter, out remarks);
+                                ProcessResult(batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                    out marks, out final_grade_point, out final_grade_letter, out remarks);
 
                                 if (string.IsNullOrEmpty(remarks))
                                 {
@@ -1078,7 +1078,7 @@ namespace MIBENIX.Data_Structures
                                     }
                                 }
 
-                                result.MarksObtained = temp_d;
+                                result.MarksObtained = marks;
                                 result.GradePoint = final_grade_point;
                                 result.GradeLetter = final_grade_letter;
                                 result.AttendanceType = attnd_type;
@@ -1268,7 +1268,7 @@ namespace MIBENIX.Data_Structures
 
                         if (exam_held)
                         {
-                            double temp_d = 0;
+                            double marks = 0;
                             bool attended = false;
                             int repeat_count = 0;
                             bool need_third_examiner = false;
@@ -1293,7 +1293,7 @@ namespace MIBENIX.Data_Structures
                             if (attended)
                             {
                                 //marks NOT obtained
-                                if (!double.TryParse(tbl.Rows[i]["marks"].ToString(), out temp_d))
+                                if (!double.TryParse(tbl.Rows[i]["marks"].ToString(), out marks))
                                 {
                                     remarks = RemarksTexts.NotEvaluated;
                                     is_completed = false;
@@ -1310,8 +1310,8 @@ namespace MIBENIX.Data_Structures
                                     string final_grade_letter = "";
 
                                     //we simply obtain the final score after applying repeat policy or improvement exam option
-                                    ProcessResult(student_batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                        out temp_d, out final_grade_point, out final_grade_letter, out remarks);
+                                    ProcessResult(student_batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                        out marks, out final_grade_point, out final_grade_letter, out remarks);
 
                                     // Any remark from ProcessResult, such as repeat or third
                                     // examiner, marks the course as not completed. An
@@ -1328,7 +1328,7 @@ namespace MIBENIX.Data_Structures
                                         is_completed = false;
                                     }
 
-                                    result.Marks = temp_d;
+                                    result.Marks = marks;
                                     result.GradePoint = final_grade_point;
                                     result.GradeLetter = final_grade_letter;
                                     result.AttendanceType = attnd_type;
@@ -1577,7 +1577,7 @@ namespace MIBENIX.Data_Structures
                                 double total_completed_credits = 0;
                                 int incomplete_total = 0;
 
-                                double incomplete_cr = 0;
+                                double total_grade_points = 0;
                                 int backlog = 0;
                                 double backlog_cr = 0;
                                 int improvement = 0;
@@ -1686,13 +1686,13 @@ namespace MIBENIX.Data_Structures
                                     string final_gl = "I";
 
                                     //set the default value but mark flag as false
-                                    bool is_incomplete = false;
+                                    bool is_completed = false;
 
                                     bool exam_held = tbl.Rows[j]["exam_held"].ToString().ToBool(false);
 
                                     if (exam_held)
                                     {
-                                        double temp_d = 0;
+                                        double marks = 0;
                                         bool need_third_examiner = false;
 
                                         int repeat_count = tbl.Rows[j]["repeat_count"].ToString().ToInt(0);
@@ -1714,13 +1714,13 @@ namespace MIBENIX.Data_Structures
                                         if (attended)
                                         {
                                             //marks obtained
-                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out temp_d))
+                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out marks))
                                             {
                                                 bool.TryParse(tbl.Rows[j]["third_examiner_needed"].ToString(), out need_third_examiner);
 
                                                 //we simply obtain the final score after applying repeat policy or improvement exam option
-                                                ProcessResult(batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                                     out temp_d, out final_gp, out final_gl, out is_incomplete);
+                                                ProcessResult(batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                                     out marks, out final_gp, out final_gl, out is_completed);
                                             }
                                         }
 
@@ -1754,14 +1754,13 @@ namespace MIBENIX.Data_Structures
                                         }
                                     }
 
-                                    // is_incomplete holds ProcessResult's is_completed, so this
-                                    // branch adds completed courses to the credits and to the
+                                    // Completed courses add to the credits and to the
                                     // grade-point sum. Example: 3 credits at 4.00 and 2 credits at
                                     // 3.00 give 12 + 6 = 18 over 5 credits, so gpa_nr is 3.6.
-                                    if (is_incomplete)
+                                    if (is_completed)
                                     {
                                         total_completed_credits += credit;
-                                        incomplete_cr += (final_gp * credit);
+                                        total_grade_points += (final_gp * credit);
                                     }
                                     else
                                     {
@@ -1782,7 +1781,7 @@ namespace MIBENIX.Data_Structures
 
                                 // A student with no completed credits gets 0, not a division by
                                 // zero. gpa keeps the rounded value, gpa_nr the raw one.
-                                double gpa_nr = total_completed_credits > 0 ? (incomplete_cr / total_completed_credits) : 0;
+                                double gpa_nr = total_completed_credits > 0 ? (total_grade_points / total_completed_credits) : 0;
 
                                 resultant_tbl.Rows[i]["gpa_nr"] = gpa_nr;
                                 resultant_tbl.Rows[i]["gpa"] = RoundingService.RoundGradePoint(gpa_nr);
@@ -1956,7 +1955,7 @@ namespace MIBENIX.Data_Structures
                                 double total_completed_credits = 0;
                                 int incomplete_total = 0;
 
-                                double incomplete_cr = 0;
+                                double total_grade_points = 0;
                                 int backlog = 0;
                                 double backlog_cr = 0;
                                 int improvement = 0;
@@ -2057,13 +2056,13 @@ namespace MIBENIX.Data_Structures
                                     string final_gl = "I";
 
                                     //set the default value but mark flag as false
-                                    bool is_incomplete = false;
+                                    bool is_completed = false;
 
                                     bool exam_held = tbl.Rows[j]["exam_held"].ToString().ToBool(false);
 
                                     if (exam_held)
                                     {
-                                        double temp_d = 0;
+                                        double marks = 0;
                                         bool need_third_examiner = false;
 
                                         int repeat_count = tbl.Rows[j]["repeat_count"].ToString().ToInt(0);
@@ -2085,13 +2084,13 @@ namespace MIBENIX.Data_Structures
                                         if (attended)
                                         {
                                             //marks obtained
-                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out temp_d))
+                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out marks))
                                             {
                                                 bool.TryParse(tbl.Rows[j]["third_examiner_needed"].ToString(), out need_third_examiner);
 
                                                 //we simply obtain the final score after applying repeat policy or improvement exam option
-                                                ProcessResult(batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                                     out temp_d, out final_gp, out final_gl, out is_incomplete);
+                                                ProcessResult(batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                                     out marks, out final_gp, out final_gl, out is_completed);
                                             }
                                         }
 
@@ -2125,14 +2124,13 @@ namespace MIBENIX.Data_Structures
                                         }
                                     }
 
-                                    // is_incomplete holds ProcessResult's is_completed, so true
-                                    // means completed. Those courses feed the credits and the
+                                    // Completed courses feed the credits and the
                                     // grade-point sum. Example: 3 cr at 4.00 plus 2 cr at 3.00
                                     // gives 18 / 5 = 3.6.
-                                    if (is_incomplete)
+                                    if (is_completed)
                                     {
                                         total_completed_credits += credit;
-                                        incomplete_cr += (final_gp * credit);
+                                        total_grade_points += (final_gp * credit);
                                     }
                                     else
                                     {
@@ -2152,7 +2150,7 @@ namespace MIBENIX.Data_Structures
                                 resultant_tbl.Rows[i]["total_repeated_credits"] = repeat_cr;
 
                                 // Zero completed credits yields 0 rather than a division by zero.
-                                double gpa_nr = total_completed_credits > 0 ? (incomplete_cr / total_completed_credits) : 0;
+                                double gpa_nr = total_completed_credits > 0 ? (total_grade_points / total_completed_credits) : 0;
 
                                 resultant_tbl.Rows[i]["gpa_nr"] = gpa_nr;
                                 resultant_tbl.Rows[i]["gpa"] = RoundingService.RoundGradePoint(gpa_nr);
@@ -2307,8 +2305,8 @@ namespace MIBENIX.Data_Structures
                                 double term_completed_credits = 0;
                                 double total_completed_credits = 0;
 
-                                double total_cr = 0;
-                                double total_res_cr = 0;
+                                double total_grade_points = 0;
+                                double term_grade_points = 0;
 
                                 int incomplete_total = 0;
                                 int backlog = 0;
@@ -2412,13 +2410,13 @@ namespace MIBENIX.Data_Structures
                                     string final_gl = "I";
 
                                     //set the default value but mark flag as false
-                                    bool is_incomplete = false;
+                                    bool is_completed = false;
 
                                     bool exam_held = tbl.Rows[j]["exam_held"].ToString().ToBool(false);
 
                                     if (exam_held)
                                     {
-                                        double temp_d = 0;
+                                        double marks = 0;
                                         bool need_third_examiner = false;
 
                                         int repeat_count = tbl.Rows[j]["repeat_count"].ToString().ToInt(0);
@@ -2440,13 +2438,13 @@ namespace MIBENIX.Data_Structures
                                         if (attended)
                                         {
                                             //marks obtained
-                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out temp_d))
+                                            if (double.TryParse(tbl.Rows[j]["marks"].ToString(), out marks))
                                             {
                                                 bool.TryParse(tbl.Rows[j]["third_examiner_needed"].ToString(), out need_third_examiner);
 
                                                 //we simply obtain the final score after applying repeat policy or improvement exam option
-                                                ProcessResult(batch, temp_d, need_third_examiner, repeat_count, attnd_type,
-                                                     out temp_d, out final_gp, out final_gl, out is_incomplete);
+                                                ProcessResult(batch, marks, need_third_examiner, repeat_count, attnd_type,
+                                                     out marks, out final_gp, out final_gl, out is_completed);
                                             }
                                         }
 
@@ -2486,19 +2484,18 @@ namespace MIBENIX.Data_Structures
                                         }
                                     }
 
-                                    // True means completed, because this flag holds
-                                    // ProcessResult's is_completed. Every term in range feeds the
+                                    // Every term in range feeds the
                                     // cumulative figures, and only specific_term feeds the term
                                     // figures.
-                                    if (is_incomplete)
+                                    if (is_completed)
                                     {
                                         total_completed_credits += credit;
-                                        total_cr += (final_gp * credit);
+                                        total_grade_points += (final_gp * credit);
 
                                         if (current_term == specific_term)
                                         {
                                             term_completed_credits += credit;
-                                            total_res_cr += (final_gp * credit);
+                                            term_grade_points += (final_gp * credit);
                                         }
                                     }
                                     else
@@ -2516,11 +2513,11 @@ namespace MIBENIX.Data_Structures
 
                                 // tgpa covers specific_term only and cgpa covers the whole loaded
                                 // range. Each is 0 when its credit total is 0.
-                                double tgpa_nr = term_completed_credits > 0 ? (total_res_cr / term_completed_credits) : 0;
+                                double tgpa_nr = term_completed_credits > 0 ? (term_grade_points / term_completed_credits) : 0;
                                 resultant_tbl.Rows[i]["tgpa_nr"] = tgpa_nr;
                                 resultant_tbl.Rows[i]["tgpa"] = RoundingService.RoundGradePoint(tgpa_nr);
 
-                                double cgpa_nr = total_completed_credits > 0 ? (total_cr / total_completed_credits) : 0;
+                                double cgpa_nr = total_completed_credits > 0 ? (total_grade_points / total_completed_credits) : 0;
                                 resultant_tbl.Rows[i]["cgpa_nr"] = cgpa_nr;
                                 resultant_tbl.Rows[i]["cgpa"] = RoundingService.RoundGradePoint(cgpa_nr);
 
@@ -2723,7 +2720,7 @@ namespace MIBENIX.Data_Structures
                             string final_grade_letter = "I";
                             bool need_third_examiner = false;
                             //set the default value but mark flag as false
-                            bool is_incomplete = false;
+                            bool is_completed = false;
 
                             int repeat_count = tbl.Rows[i]["repeat_count"].ToString().ToInt(0);
                             bool attended = tbl.Rows[i]["attended"].ToString().ToBool(false);
@@ -2748,7 +2745,7 @@ namespace MIBENIX.Data_Structures
 
                                 //we simply obtain the final score after applying repeat policy or improvement exam option
                                 ProcessResult(batch, total_marks, need_third_examiner, repeat_count, attnd_type,
-                                    out total_marks, out final_grade_point, out final_grade_letter, out is_incomplete);
+                                    out total_marks, out final_grade_point, out final_grade_letter, out is_completed);
                             }
 
                             resultant_tbl.Rows[i]["Grade point"] = RoundingService.FormatGPAsString(final_grade_point);
@@ -2770,12 +2767,12 @@ namespace MIBENIX.Data_Structures
                                     string element_type = node.Attributes["element_type"].Value.ToLower();
                                     string title = node.Attributes["title"].Value;
 
-                                    double temp_d = 0;
-                                    if (double.TryParse(node.Attributes["marks"].Value, out temp_d))
+                                    double marks = 0;
+                                    if (double.TryParse(node.Attributes["marks"].Value, out marks))
                                     {
                                         if (element_type == "attendance")
                                         {
-                                            mds.Attendance.MarksObtained = temp_d;
+                                            mds.Attendance.MarksObtained = marks;
                                             // Shows the converted attendance value, rounded to 2
                                             // places.
                                             resultant_tbl.Rows[i]["Attendance"] = Math.Round(mds.Attendance.Converted.Value, 2);
@@ -2789,7 +2786,7 @@ namespace MIBENIX.Data_Structures
 
                                             if (element != null)
                                             {
-                                                element.MarksObtained = temp_d;
+                                                element.MarksObtained = marks;
                                                 resultant_tbl.Rows[i][title] = Math.Round(element.Converted.Value, 2);
                                             }
                                         }
@@ -2808,7 +2805,7 @@ namespace MIBENIX.Data_Structures
 
                                                 if (element != null)
                                                 {
-                                                    element.MarksObtained = temp_d;
+                                                    element.MarksObtained = marks;
                                                     break;
                                                 }
                                             }
@@ -2820,7 +2817,7 @@ namespace MIBENIX.Data_Structures
                                                 element = mds.MarkElements.Find(m => m.ElementType.ToString().ToLower() == element_type && m.Title == title);
                                                 if (element != null)
                                                 {
-                                                    element.MarksObtained = temp_d;
+                                                    element.MarksObtained = marks;
                                                     resultant_tbl.Rows[i][title] = Math.Round(element.Converted.Value, 2);
                                                 }
                                             }
@@ -3012,7 +3009,7 @@ namespace MIBENIX.Data_Structures
                                 string final_grade_letter = "I";
                                 bool need_third_examiner = false;
                                 //set the default value but mark flag as false
-                                bool is_incomplete = false;
+                                bool is_completed = false;
 
                                 int repeat_count = tbl.Rows[i]["repeat_count"].ToString().ToInt(0);
                                 bool attended = tbl.Rows[i]["attended"].ToString().ToBool(false);
@@ -3036,7 +3033,7 @@ namespace MIBENIX.Data_Structures
 
                                     //we simply obtain the final score after applying repeat policy or improvement exam option
                                     ProcessResult(batch, total_marks, need_third_examiner, repeat_count, attnd_type,
-                                        out total_marks, out final_grade_point, out final_grade_letter, out is_incomplete);
+                                        out total_marks, out final_grade_point, out final_grade_letter, out is_completed);
                                 }
 
                                 resultant_tbl.Rows[i]["Grade point"] = RoundingService.FormatGPAsString(final_grade_point);
@@ -3056,12 +3053,12 @@ namespace MIBENIX.Data_Structures
                                         string element_type = node.Attributes["element_type"].Value.ToLower();
                                         string title = node.Attributes["title"].Value;
 
-                                        double temp_d = 0;
-                                        if (double.TryParse(node.Attributes["marks"].Value, out temp_d))
+                                        double marks = 0;
+                                        if (double.TryParse(node.Attributes["marks"].Value, out marks))
                                         {
                                             if (element_type == "attendance")
                                             {
-                                                mds.Attendance.MarksObtained = temp_d;
+                                                mds.Attendance.MarksObtained = marks;
                                                 // Raw attendance marks, not converted.
                                                 resultant_tbl.Rows[i]["Attendance"] = mds.Attendance.MarksObtained.Value;
                                             }
@@ -3071,7 +3068,7 @@ namespace MIBENIX.Data_Structures
 
                                                 if (element != null)
                                                 {
-                                                    element.MarksObtained = temp_d;
+                                                    element.MarksObtained = marks;
                                                     resultant_tbl.Rows[i][title] = element.MarksObtained.Value;
                                                 }
                                             }
@@ -3087,7 +3084,7 @@ namespace MIBENIX.Data_Structures
 
                                                     if (element != null)
                                                     {
-                                                        element.MarksObtained = temp_d;
+                                                        element.MarksObtained = marks;
                                                         // Raw marks go directly into the element's own
                                                         // column.
                                                         resultant_tbl.Rows[i][title] = element.MarksObtained.Value;
@@ -3100,7 +3097,7 @@ namespace MIBENIX.Data_Structures
                                                     element = mds.MarkElements.Find(m => m.ElementType.ToString().ToLower() == element_type && m.Title == title);
                                                     if (element != null)
                                                     {
-                                                        element.MarksObtained = temp_d;
+                                                        element.MarksObtained = marks;
                                                         resultant_tbl.Rows[i][title] = element.MarksObtained.Value;
                                                     }
                                                 }
