@@ -50,8 +50,6 @@ namespace MIBENIX.Data_Structures
         }
         public bool DeleteCourse(string course_id)
         {
-            bool ret = false;
-
             // With no batch this sends -1 as the batch parameter.
             SqlParameter param1 = new SqlParameter("@batch", this.BatchID);
             SqlParameter param2 = new SqlParameter("@course", course_id);
@@ -59,8 +57,7 @@ namespace MIBENIX.Data_Structures
             string query = "DELETE FROM curriculum WHERE batch_id = @batch AND course_id = @course";
             // Returns true only if at least one row was removed; Courses in memory is not updated
             // here.
-            ret = DBClient.ExecuteNonQuery(query, param1, param2) > 0;
-            return ret;
+            return DBClient.ExecuteNonQuery(query, param1, param2) > 0;
         }
         public Curriculum Clone()
         {

@@ -983,7 +983,7 @@ namespace MIBENIX.Data_Structures
                             else
                             {
                                 //the course is available for all students who are enrolled in a concentration
-                                int student_concentration_id = student_concentration_id = DBClient.GetStudentConcentrationID(student_index);
+                                int student_concentration_id = DBClient.GetStudentConcentrationID(student_index);
 
                                 if (student_concentration_id > 0)
                                 {

@@ -326,8 +326,7 @@ namespace MIBENIX.Data_Structures
         public BatchTermScheduleEvent Copy()
         {
 
-            BatchTermScheduleEvent tmp = new BatchTermScheduleEvent(this._EventName, this._EventDate, this._EventEndDate,  this._Remarks, this._TagColorIndex);
-            return tmp;            
+            return new BatchTermScheduleEvent(this._EventName, this._EventDate, this._EventEndDate,  this._Remarks, this._TagColorIndex);
         }
 
         /// <summary>
@@ -339,8 +338,7 @@ namespace MIBENIX.Data_Structures
 
             // EventID, Batch, Term and LinkedEvent are not carried over. The copy keeps their
             // defaults.
-            BatchTermScheduleEvent tmp = new BatchTermScheduleEvent(this._EventName,  this.EventEndDate,null, this._Remarks, this._TagColorIndex);
-            return tmp;  
+            return new BatchTermScheduleEvent(this._EventName,  this.EventEndDate,null, this._Remarks, this._TagColorIndex);
         }
 
         /// <summary>
