@@ -31,7 +31,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonReportSettings._SuppressHeaders = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("Any", "PrintOptions", "SuppressHeaders", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("Any", "PrintOptions", "SuppressHeaders", value);
       }
     }
     //
@@ -44,7 +44,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonReportSettings._SuppressVarsityContact = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("Any", "ReportOptions", "SuppressVarsityContact", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("Any", "ReportOptions", "SuppressVarsityContact", value);
       }
     }
     //

@@ -18,7 +18,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTabulationSheetSettings._RoundTotalMarks = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TabulationSheet", "ReportOptions", "RoundTotalMarks", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TabulationSheet", "ReportOptions", "RoundTotalMarks", value);
       }
     }
     //
@@ -31,7 +31,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTabulationSheetSettings._IndicateRounding = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TabulationSheet", "ReportOptions", "IndicateRounding", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TabulationSheet", "ReportOptions", "IndicateRounding", value);
       }
     }
     //

@@ -18,7 +18,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTermTranscriptSettings._IndicateExactAttendedBatch = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "IndicateExactAttendedBatch", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "IndicateExactAttendedBatch", value);
       }
     }
     //
@@ -31,7 +31,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTermTranscriptSettings._ExcludeIncompletedCourses = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ExcludeIncompletedCourses", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ExcludeIncompletedCourses", value);
       }
     }
     //
@@ -44,7 +44,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTermTranscriptSettings._ShowFailedCoursesAsIncomplete = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowFailedCoursesAsIncomplete", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowFailedCoursesAsIncomplete", value);
       }
     }
     //
@@ -57,7 +57,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTermTranscriptSettings._ShowGradingScheme = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowGradingScheme", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowGradingScheme", value);
       }
     }
     //
@@ -70,7 +70,7 @@ namespace MIBENIX.Data_Structures
       set
       {
         CommonTermTranscriptSettings._ShowCreditsCompletedPercentage = value;
-        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowCreditsCompletedPercentage", (object)value);
+        MIBENIX.DB_Manager.ReportSettingsManager.SaveSettings("TermTranscript", "ReportOptions", "ShowCreditsCompletedPercentage", value);
       }
     }
     //
