@@ -280,14 +280,14 @@ namespace MIBENIX.Data_Structures
 
             // An empty stored value splits into one empty entry, which the empty check drops,
             // giving an empty list.
-            foreach (string Orollik in StudentsSettingsKeyValue.Split(','))
+            foreach (string entry in StudentsSettingsKeyValue.Split(','))
             {
-                string roll = Orollik.Trim();
+                string idText = entry.Trim();
 
-                if (string.IsNullOrEmpty(roll))
+                if (string.IsNullOrEmpty(idText))
                     continue;
 
-                int studentsId = roll.ToInt(-1);
+                int studentsId = idText.ToInt(-1);
 
                 if (studentsId <= 0)
                     continue;
@@ -327,14 +327,14 @@ namespace MIBENIX.Data_Structures
 
             string StudentsSettingsKeyValue = GetSettings(SettingsKey);
 
-            foreach (string Orollik in StudentsSettingsKeyValue.Split(','))
+            foreach (string entry in StudentsSettingsKeyValue.Split(','))
             {
-                string roll = Orollik.Trim();
+                string idText = entry.Trim();
 
-                if (string.IsNullOrEmpty(roll))
+                if (string.IsNullOrEmpty(idText))
                     continue;
 
-                int studentsId = roll.ToInt(-1);
+                int studentsId = idText.ToInt(-1);
 
                 if (studentsId <= 0)
                     continue;

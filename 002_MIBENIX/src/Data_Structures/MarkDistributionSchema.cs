@@ -174,17 +174,17 @@ namespace MIBENIX.Data_Structures
                         // A missing attendance node or a bad number lands in the catch and turns
                         // attendance off; a value of 0 or less leaves the existing state
                         // unchanged.
-                        double temp_att = 0;
+                        double attendance_marks = 0;
                         try
                         {
-                            temp_att = double.Parse(xelements_root.Element("attendance").Attribute("marks").Value);
-                            if (temp_att > 0)
+                            attendance_marks = double.Parse(xelements_root.Element("attendance").Attribute("marks").Value);
+                            if (attendance_marks > 0)
                             {
                                 Attendance.Include = true;
-                                Attendance.Marks = temp_att;
+                                Attendance.Marks = attendance_marks;
                                 // Only Marks is written to XML, so ConvertTo is restored equal to
                                 // Marks on load.
-                                Attendance.ConvertTo = temp_att;
+                                Attendance.ConvertTo = attendance_marks;
                             }
                         }
                         catch

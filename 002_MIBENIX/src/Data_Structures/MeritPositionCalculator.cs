@@ -336,7 +336,7 @@ namespace MIBENIX.Data_Structures
 
                         double current_cgpa = double.MaxValue;
                         bool student_found = false;
-                        bool isconcentrationwisemeritenabled = false;
+                        bool concentration_found = false;
                         List<int> concentration_students = new List<int>();
 
                         if (settings.CalculateMeritPositionConcentrationWise)
@@ -346,7 +346,7 @@ namespace MIBENIX.Data_Structures
                                 int std_concentration_id = DBClient.GetStudentConcentrationID(std);
                                 if (std_concentration_id > 0)//has a concentration
                                 {
-                                    isconcentrationwisemeritenabled = true;
+                                    concentration_found = true;
                                     concentration_students = DBClient.GetConcentrationMemberIDs(std_concentration_id);
                                 }
                             }
@@ -369,7 +369,7 @@ namespace MIBENIX.Data_Structures
 
                             bool student_is_included = true;
 
-                            if (isconcentrationwisemeritenabled && !concentration_students.Contains(step_db_index))
+                            if (concentration_found && !concentration_students.Contains(step_db_index))
                                 student_is_included = false;
 
                             List<Student> manual_exclusion_list = settings.GetManuallyExcludedStudentsList();
@@ -388,7 +388,7 @@ namespace MIBENIX.Data_Structures
                                     List<Student> exception_list = settings.GetExclusionExceptionList();
                                     if (settings.ExemptManuallySelectedStudentsFromExclusionFromMeritCalculation && exception_list != null)
                                         if (exception_list.Exists(s => s.DB_Index == step_db_index))
-                                            if (!isconcentrationwisemeritenabled || concentration_students.Contains(step_db_index))
+                                            if (!concentration_found || concentration_students.Contains(step_db_index))
                                                 student_is_included = true;
                                 }
                             }

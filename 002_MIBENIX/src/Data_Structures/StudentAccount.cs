@@ -75,26 +75,26 @@ namespace MIBENIX.Data_Structures
         {
             // Indices of students currently in the database, the reference set for the deletion
             // below.
-            List<int> DranderendeStudenten = DBClient.GetStudentIndexList();
+            List<int> StudentIndices = DBClient.GetStudentIndexList();
 
-            AuC.DeleteUnreferencedStudentAccounts(DranderendeStudenten);
+            AuC.DeleteUnreferencedStudentAccounts(StudentIndices);
         }
 
         public static List<StudentAccount> GetAccounts(Batch b)
         {
             List<StudentAccount> Accounts = new List<StudentAccount>();
 
-            List<Student> Studenten = DBClient.GetStudentListOfBatch(b);
+            List<Student> Students = DBClient.GetStudentListOfBatch(b);
 
-            for (int i = 0; i < Studenten.Count; i++)
+            for (int i = 0; i < Students.Count; i++)
             {
                 StudentAccount sa = new StudentAccount();
-                sa.Student = Studenten[i];
+                sa.Student = Students[i];
                 try
                 {
                     bool Enabled;
                     var reader = AuC.ExecuteReader("SELECT password, enabled FROM student_accounts WHERE student_index = @sid;",
-                        new[] { new SqlParameter("@sid", Studenten[i].DB_Index) });
+                        new[] { new SqlParameter("@sid", Students[i].DB_Index) });
                     if (reader != null && reader.Read())
                     {
                         // An enabled value that does not parse as a boolean counts as no account,

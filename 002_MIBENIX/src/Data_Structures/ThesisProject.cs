@@ -88,10 +88,10 @@ namespace MIBENIX.Data_Structures
                         // Integer division: with 2 terms a year and term 3 this gives 6*3 = 18
                         // months, so July of the year after session start. Zero terms per year
                         // would throw.
-                        int months_after_start_year_22 = (12/b.TermsPerYear)*this.Term;
+                        int months_after_start_year = (12/b.TermsPerYear)*this.Term;
 
                         DateTime probable_period = new DateTime(start_year, 1, 1);
-                        probable_period = probable_period.AddMonths(months_after_start_year_22);
+                        probable_period = probable_period.AddMonths(months_after_start_year);
                         return probable_period;
                     }
                 }
