@@ -554,13 +554,13 @@ namespace LORVOTIA.IntelligentInput
             if (this.EditableTextBox != null)
             {
                 // Fix the limit on the present text.
-                double text;
+                double number;
                 // Changing the limit re-checks the present text at once. A number below the new
                 // minimum is raised to it, so "3" with a new minimum of 5 becomes "5". Text that
                 // does not parse as a double is cleared, including empty or non-numeric text.
-                if (double.TryParse(this.EditableTextBox.Text, out text))
+                if (double.TryParse(this.EditableTextBox.Text, out number))
                 {
-                    if (text < InputMinLimit)
+                    if (number < InputMinLimit)
                     {
                         this.EditableTextBox.Text = InputMinLimit.ToString();
                     }
@@ -631,12 +631,12 @@ namespace LORVOTIA.IntelligentInput
             if (this.EditableTextBox != null)
             {
                 // Fix the limit on the present text.
-                double text;
+                double number;
                 // A number above the new maximum is lowered to it, so "120" with a new maximum of
                 // 100 becomes "100". Text that does not parse is cleared.
-                if (double.TryParse(this.EditableTextBox.Text, out text))
+                if (double.TryParse(this.EditableTextBox.Text, out number))
                 {
-                    if (text > InputMaxLimit)
+                    if (number > InputMaxLimit)
                     {
                         this.EditableTextBox.Text = InputMaxLimit.ToString();
                     }
