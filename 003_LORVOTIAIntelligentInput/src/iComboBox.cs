@@ -13,7 +13,7 @@ namespace LORVOTIA.IntelligentInput
     public class iComboBox: ComboBox, INotifyPropertyChanged
     {
 
-#region "481/549 properties"
+#region Properties
         /// <summary>
         /// Get text box for editing
         /// </summary>
