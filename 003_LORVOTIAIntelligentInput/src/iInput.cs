@@ -109,7 +109,7 @@ namespace LORVOTIA.IntelligentInput
         /// </summary>
         public static bool CheckModifierKeys(Key Key)
         {
-            if (Keyboard.Modifiers == 0)
+            if (Keyboard.Modifiers == ModifierKeys.None)
             {
                 return false;
             }
