@@ -5,7 +5,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 2, the part that runs here: iInput's format checks and key classification.
+    /// The part that runs here: iInput's format checks and key classification.
     /// </summary>
     public class IntelligentInputTests
     {
