@@ -108,7 +108,7 @@ namespace LORVOTIA.WPF.Controls
             "SmallAngle",
             typeof(bool),
             typeof(Arc),
-            new FrameworkPropertyMetadata((bool)false,
+            new FrameworkPropertyMetadata(false,
                 FrameworkPropertyMetadataOptions.AffectsRender)
         );
 
@@ -185,8 +185,7 @@ namespace LORVOTIA.WPF.Controls
 
                 figs.Add(fig);
 
-                Geometry geom = new PathGeometry(figs, FillRule.EvenOdd, null);
-                return geom;
+                return new PathGeometry(figs, FillRule.EvenOdd, null);
             }
         }
 

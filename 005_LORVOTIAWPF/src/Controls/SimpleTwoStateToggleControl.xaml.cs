@@ -80,8 +80,7 @@ namespace LORVOTIA.WPF.Controls
         /// </summary>
         void RaiseStateChangedEvent()
         {
-            StateChangedEventArgs newEventArgs;
-            newEventArgs = new StateChangedEventArgs(StateChangedEvent);
+            StateChangedEventArgs newEventArgs = new StateChangedEventArgs(StateChangedEvent);
             newEventArgs.IsChecked = IsChecked;
             newEventArgs.NewState = IsChecked;
             newEventArgs.OldState = !IsChecked;

@@ -85,8 +85,7 @@ namespace LORVOTIA.WPF.Controls
         /// </summary>
         void RaiseStateChangedEvent()
         {
-            StateChangedEventArgs newEventArgs;
-            newEventArgs = new StateChangedEventArgs(StateChangedEvent);
+            StateChangedEventArgs newEventArgs = new StateChangedEventArgs(StateChangedEvent);
             // Copies the click flag set by the mouse handler just before IsChecked was assigned.
             newEventArgs.IsInvokedByClick = PreviousStateChangedByClick;
             newEventArgs.IsChecked = IsChecked;

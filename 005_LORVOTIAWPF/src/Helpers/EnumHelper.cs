@@ -46,14 +46,12 @@ namespace LORVOTIA.WPF.Helpers
             List<string> enumValList = new List<string>(enumValArray.Length);
             foreach (var item in enumValArray)
             {
-                string description = string.Empty;
-
                 var fieldInfo = enumType.GetField(item.ToString());
                 var arr = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
                 
                 // The first DescriptionAttribute wins; a field without one falls back to its
                 // member name.
-                description = !(arr.Length > 0) ? item.ToString() : ((System.ComponentModel.DescriptionAttribute)arr[0]).Description;
+                string description = !(arr.Length > 0) ? item.ToString() : ((System.ComponentModel.DescriptionAttribute)arr[0]).Description;
 
                 enumValList.Add(description);
             }
