@@ -51,7 +51,7 @@ namespace LORVOTIA.WPF.Controls
 
                 UIElement target = e.Source as UIElement;
 
-                WrapPanelWithDraggableItems p = null;
+                WrapPanelWithDraggableItems sourcePanel = null;
 
                 int index = -1;
                 int count = 0;
@@ -75,14 +75,14 @@ namespace LORVOTIA.WPF.Controls
                 {
                     try
                     {
-                        p = LORVOTIA.WPF.Helpers.
+                        sourcePanel = LORVOTIA.WPF.Helpers.
                             TreeHelper.GetParent<WrapPanelWithDraggableItems>(element);
                         // The source panel must drop the element first, because a UIElement can
                         // have only one visual parent.
-                        if (p != null && p != this)
+                        if (sourcePanel != null && sourcePanel != this)
                         {
-                            p.Children.Remove(element);
-                            p.ReleaseDragDrop();
+                            sourcePanel.Children.Remove(element);
+                            sourcePanel.ReleaseDragDrop();
                         }
                         else
                         {
@@ -108,7 +108,7 @@ namespace LORVOTIA.WPF.Controls
                     {
                         OriginalEvent = e,
                         DroppedItem = element,
-                        DraggedFrom = p,
+                        DraggedFrom = sourcePanel,
                         DroppedTo = this
                     });
                 }

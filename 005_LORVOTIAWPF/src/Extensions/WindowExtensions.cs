@@ -60,7 +60,7 @@ namespace LORVOTIA.WPF.Extensions
 						{
 							e.Cancel = true;
 							// The window shrinks to 75% of its size while fading to transparent.
-							var t = 0.75;
+							var closedScale = 0.75;
 
 							var sb = new Storyboard();
 							sb.Duration = TimeSpan.FromMilliseconds(animation_duration);
@@ -72,12 +72,12 @@ namespace LORVOTIA.WPF.Extensions
 							Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(Grid.OpacityProperty));
 							sb.Children.Add(doubleAnimation);
 
-							var doubleAnimation_ScaleX = new DoubleAnimation(t, TimeSpan.FromMilliseconds(animation_duration));
+							var doubleAnimation_ScaleX = new DoubleAnimation(closedScale, TimeSpan.FromMilliseconds(animation_duration));
 							Storyboard.SetTarget(doubleAnimation_ScaleX, LayoutRoot);
 							Storyboard.SetTargetProperty(doubleAnimation_ScaleX, new PropertyPath("(UIElement.RenderTransform).(ScaleTransform.ScaleX)"));
 							sb.Children.Add(doubleAnimation_ScaleX);
 
-							var doubleAnimation_ScaleY = new DoubleAnimation(t, TimeSpan.FromMilliseconds(animation_duration));
+							var doubleAnimation_ScaleY = new DoubleAnimation(closedScale, TimeSpan.FromMilliseconds(animation_duration));
 							Storyboard.SetTarget(doubleAnimation_ScaleY, LayoutRoot);
 							Storyboard.SetTargetProperty(doubleAnimation_ScaleY, new PropertyPath("(UIElement.RenderTransform).(ScaleTransform.ScaleY)"));
 							sb.Children.Add(doubleAnimation_ScaleY);

@@ -47,11 +47,11 @@ namespace LORVOTIA.WPF.Helpers
             foreach (var item in enumValArray)
             {
                 var fieldInfo = enumType.GetField(item.ToString());
-                var arr = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
+                var attributes = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
                 
                 // The first DescriptionAttribute wins; a field without one falls back to its
                 // member name.
-                string description = !(arr.Length > 0) ? item.ToString() : ((System.ComponentModel.DescriptionAttribute)arr[0]).Description;
+                string description = !(attributes.Length > 0) ? item.ToString() : ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description;
 
                 enumValList.Add(description);
             }
