@@ -6,7 +6,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 1: InstallFonts run as a user runs it, from its own folder, with the FontReg stand-in beside it.
+    /// InstallFonts run as a user runs it, from its own folder, with the FontReg stand-in beside it.
     /// </summary>
     public class InstallFontsTests
     {
