@@ -5,7 +5,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 5, the rules grading rests on: grade scales, repeat and improvement policies, mark
+    /// The rules grading rests on: grade scales, repeat and improvement policies, mark
     /// distribution schemas and rounding.
     /// </summary>
     [Collection("MIBENIX result processing")]

@@ -5,7 +5,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 5: merit positions over arrays, with no database (the settings load their defaults and the curriculum
+    /// Merit positions over arrays, with no database (the settings load their defaults and the curriculum
     /// credits read as 0).
     /// </summary>
     public class MeritPositionTests
@@ -71,7 +71,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// Job 5: database version comparison, part by part.
+    /// Database version comparison, part by part.
     /// </summary>
     public class DatabaseVersionTests
     {

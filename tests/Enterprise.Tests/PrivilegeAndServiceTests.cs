@@ -8,7 +8,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 5: the privilege catalogues of users, teachers and students, whose keys the login code filters loaded
+    /// The privilege catalogues of users, teachers and students, whose keys the login code filters loaded
     /// privileges by.
     /// </summary>
     public class PrivilegeTests
@@ -64,7 +64,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// Job 5: UIMessengerService, and the database failure notice that every database call sends through it.
+    /// UIMessengerService, and the database failure notice that every database call sends through it.
     /// </summary>
     public class UIMessengerServiceTests
     {
@@ -113,7 +113,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// Job 5: DeviceInfo and XML escaping.
+    /// DeviceInfo and XML escaping.
     /// </summary>
     public class DeviceInfoAndXmlEscapingTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 5, MIBENIX.API without a database: a course mark to grade, grade point and remarks through
+    /// MIBENIX.API without a database: a course mark to grade, grade point and remarks through
     /// ResultProcessor, and the final-exam examiner rule. These classes share the rounding and result
     /// processing settings, which are statics, so they run one after another.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 6, as far as it can be checked here: the schema scripts in 002_MIBENIX/Database parse as T-SQL, and every
+    /// As far as it can be checked here: the schema scripts in 002_MIBENIX/Database parse as T-SQL, and every
     /// procedure, function and table type that part 002 calls or passes is created by the script of the database that
     /// the call goes to.
     /// </summary>

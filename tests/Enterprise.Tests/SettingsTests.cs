@@ -4,7 +4,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Job 6, settings stores, as far as they run without a database: a setting that was never stored reads as its
+    /// Settings stores, as far as they run without a database: a setting that was never stored reads as its
     /// default.
     /// </summary>
     public class SettingsTests
