@@ -297,7 +297,7 @@ namespace MIBENIX.DB_Manager
                                         // SQL type cannot hold dates earlier than 1753, and such
                                         // values fail at execution.
                                         cmd.Parameters.Add("@datetime" + datetime_index, SqlDbType.DateTime);
-                                        cmd.Parameters["@datetime" + datetime_index].Value = (DateTime)entry.Value;
+                                        cmd.Parameters["@datetime" + datetime_index].Value = entry.Value;
                                         fieldstring += "@datetime" + datetime_index;
 
                                         datetime_index++;

@@ -235,7 +235,7 @@ namespace MIBENIX.DB_Manager
                 using (var connection = new SqlConnection(connectionString))
                 {
                     connection.Open();
-                    databaseName = connection.Database.ToString();
+                    databaseName = connection.Database;
                     // Switching to master keeps this connection from holding the database being
                     // restored.
                     connection.ChangeDatabase("master");
@@ -357,7 +357,7 @@ namespace MIBENIX.DB_Manager
                 using (var connection = new SqlConnection(connectionString))
                 {
                     connection.Open();
-                    string dbname = connection.Database.ToString();
+                    string dbname = connection.Database;
                     connection.ChangeDatabase("master");
                     var serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(connectionString) { InitialCatalog = connection.Database, AttachDBFilename = string.Empty, Encrypt = false }.ConnectionString));
                     var server = new Microsoft.SqlServer.Management.Smo.Server(serverConnection);
